@@ -41,7 +41,12 @@ namespace Omron.Alranor.Modules.Device
 		/// <summary>
 		/// デバイスアクセスエラー
 		/// </summary>
-		DeviceAccess
+		DeviceAccess,
+
+		/// <summary>
+		/// 未知のデバイス
+		/// </summary>
+		DeviceUnknown
 	}
 
 	/// <summary>

@@ -32,7 +32,13 @@ namespace Omron.Alranor.Modules.Device
 		/// <summary>
 		/// 全インストール済みデバイスが含まれる
 		/// </summary>
-		S_ALLDEVICES = 0x00000004
+		S_ALLDEVICES = 0x00000004,
+
+		// Names the PPP (011) and Serial (012, 021) parts use for the same scopes.
+		AllHardware = S_ALLDEVICES,
+		CurrentModel = S_PROFILE,
+		Network = S_PRESENT,
+		UsbDevice = S_PRESENT
 	}
 	#endregion
 

@@ -23,7 +23,14 @@ namespace Omron.Alranor.Modules.Device
 		/// <summary>
 		/// 無効
 		/// </summary>
-		Disabled
+		Disabled,
+
+		// Names the PPP (011, 018) and Serial (012) parts use for the same states.
+		Ok = Enabled,
+		Enable = Enabled,
+		Ready = Enabled,
+		OffLine = Disabled,
+		Disable = Disabled
 	}
 
 	/// <summary>

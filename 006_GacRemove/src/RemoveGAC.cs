@@ -87,7 +87,7 @@ namespace GacRemove {
             try {
                 // Target paths are relative to the system drive, so a path of Foo resolves to a
                 // Foo folder under the system drive root.
-                string rootPath = Environment.GetEnvironmentVariable("SystemDrive") + @"\" + path;
+                string rootPath = Path.Combine(Environment.GetEnvironmentVariable("SystemDrive") + Path.DirectorySeparatorChar, path);
                 DirectoryInfo root = new DirectoryInfo(rootPath);
                 var whereClause = profile.Targets.WhereClause; 
                 FileInfo[] files = null;
