@@ -112,6 +112,14 @@ namespace Omron.Alranor.Modules.Device
         }
 
         /// <summary>
+        /// デバイスを取得します (GetDeviceStatus と同じ範囲)
+        /// </summary>
+        public static IUsbDevice GetDevice(string hardwareKey)
+        {
+            return GetDevice(hardwareKey, Scope.AllHardware);
+        }
+
+        /// <summary>
         /// デバイスを取得します
         /// </summary>
         /// <returns>デバイスリスト</returns>
