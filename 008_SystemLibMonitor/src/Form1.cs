@@ -63,8 +63,8 @@ namespace SystemLibMonitor
 
         /// <summary>
         /// Default timeouts in seconds for non-gateway and gateway types; the "timeout" and
-        /// "gwtimeout" app settings can override them, and they are applied when the type selection
-        /// changes.
+        /// "gwtimeout" app settings can override them, and they are applied at start and when the
+        /// type selection changes.
         /// </summary>
         private int cTimeoutDefault = 2;
         private int cTimeoutGWDefault = 10;
@@ -96,6 +96,8 @@ namespace SystemLibMonitor
             // タイムアウト値初期化
             cTimeoutDefault = Utility.GetAppSettingsInt("timeout", cTimeoutDefault);
             cTimeoutGWDefault = Utility.GetAppSettingsInt("gwtimeout", cTimeoutGWDefault);
+            // The USB type checked at start is not a gateway, so its box starts at "timeout".
+            timeoutNumericUpDown.Value = cTimeoutDefault;
 
             // The USB button is checked in the designer before its CheckedChanged handler is
             // attached, so no event sets the initial type; it is copied here instead.
@@ -407,6 +409,9 @@ namespace SystemLibMonitor
                     if (network.Status == NetworkStatus.Connected)
                     {                       
                         AppendLogMessage("Start discovery - " + subNode.Text);
+                        // NodeFound, the synchronous branch and the Discover menu read the Tag
+                        // back as the network type when they build device nodes.
+                        subNode.Tag = type;
 
                         // In asynchronous mode, devices arrive through NodeFound and completion
                         // through Finished, both for this network.
@@ -416,9 +421,6 @@ namespace SystemLibMonitor
                             network.NodeFound += new NodeEventHandler(NodeFound);
                             network.DiscoveryFinished += new DiscoveryEventHandler(Finished);
 
-                            // NodeFound reads the Tag back as the network type when it builds
-                            // device nodes.
-                            subNode.Tag = type;
                             subNode.RefreshText();
                             try
                             {

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections;					// For IComparer
-using Omron.Alranor.Modules.SystemLibrary.Browse;
 
 namespace SystemLibMonitor
 {

@@ -779,7 +779,7 @@ namespace Omron.Alranor.Modules.Messaging
             }
             catch (SerialException ex)
             {
-                if (ex.Status == ErrorCode.HandleInvalid)
+                if (ex.Status == StatusCode.PortNotOpened)
                 {
                     AgentOpen();
                     response = AgentRequest(binaryData, ReviseTimeout(additionalTimeout), requestType as NxrRequestType);
@@ -820,7 +820,7 @@ namespace Omron.Alranor.Modules.Messaging
             if (serialAgent.IsOpen == false)
             {
                 serialAgent.Protocol = protocolName;
-                serialAgent.BaudRate = BaudRate.Baud115200;
+                serialAgent.BaudRate = BaudRate.BaudRate_115200;
                 serialAgent.Open();
             }
         }
@@ -867,7 +867,7 @@ namespace Omron.Alranor.Modules.Messaging
                 {
                     NxrTrace.TraceSource.TraceWarning(string.Format("Caught Exception - {0} {1}", ex.GetType(), ex.Message));
 
-                    if (ex.Status == ErrorCode.ResponseTimeout)
+                    if (ex.Status == StatusCode.Timeout)
                     {
                         if (count < RetryMax)
                             count++;

@@ -77,14 +77,14 @@ namespace Omron.Alranor.Modules.Ppp
                         // Create communication objects.  
                         if (mFactory == null)
                         {
-                            mFactory = new DuplexChannelFactory<IPppSubscriptionService>(mContext, new NetNamedPipeBinding());
+                            mFactory = new DuplexChannelFactory<IPppSubscriptionService>(mContext, new PppWcfSetting().GetBinding());
                         }
 
                         // A proxy that exists but is not Opened (closed or faulted) is replaced
                         // with a fresh channel rather than reused.
                         if ((null == mProxy) || (((IChannel)mProxy).State != CommunicationState.Opened))
                         {
-                            EndpointAddress address = new EndpointAddress(PppWcfSetting.SubscriptionEndPoint);
+                            EndpointAddress address = new EndpointAddress(new PppWcfSetting().GetAddress(PppWcfSetting.SubscriptionEndPoint));
                             mProxy = mFactory.CreateChannel(address);
                             ((IChannel)mProxy).Open(TimeSpan.MaxValue);
                             ((IClientChannel)mProxy).Faulted += new EventHandler(OnFaulted);

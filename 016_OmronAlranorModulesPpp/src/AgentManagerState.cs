@@ -185,7 +185,7 @@ namespace Omron.Alranor.Modules.Ppp
                         String path = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                         // The agent library must sit next to the entry executable; a missing file
                         // throws error 0x501, which OnInstalled stores as the service error.
-                        String filename = path + "\\" + s.Assembly;
+                        String filename = Path.Combine(path, s.Assembly);
                         if(File.Exists(filename) == false)
                         {
                             throw new PppException(1, 0x501, 

@@ -176,8 +176,8 @@ namespace Omron.Alranor.Modules.Ppp
                 // The result is attached before the status check, so it is cleared again on every
                 // exit path.
                 agent.ConnectAsyncResult = res;
-                // Only a Disconnected agent may connect; any other status fails with code 0x201.
-                if (agent.Status != PppAgentStatus.Disconnected)
+                // Only an Idle agent (the one state that handles a connect) may connect; any other status fails with code 0x201.
+                if (agent.Status != PppAgentStatus.Idle)
                 {
                     agent.ConnectAsyncResult = null;
                     // RAS接続中の場合は、要求を拒絶して、接続中はエラーとして返す

@@ -54,13 +54,13 @@ namespace Omron.Alranor.Modules.Ppp
                 // limits are set in one place.
                 servicehost.Description.Behaviors.Add(throttle);
 
-                servicehost.AddServiceEndpoint(implType, binding, wcfSetting.EndPoint);
+                servicehost.AddServiceEndpoint(implType, binding, wcfSetting.GetAddress(wcfSetting.EndPoint));
 
                 //Subscriptionも起動する。
                 subscriptionhost = new ServiceHost(typeof(PppSubscriptionService));
                 // The subscription address comes from a static member, while the control endpoint
                 // address comes from the settings instance.
-                subscriptionhost.AddServiceEndpoint(typeof(IPppSubscriptionService), binding, PppWcfSetting.SubscriptionEndPoint);
+                subscriptionhost.AddServiceEndpoint(typeof(IPppSubscriptionService), binding, wcfSetting.GetAddress(PppWcfSetting.SubscriptionEndPoint));
                 subscriptionhost.Description.Behaviors.Add(throttle);
 
                 //サービス開始

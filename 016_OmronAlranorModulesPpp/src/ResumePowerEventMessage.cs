@@ -4,7 +4,7 @@ using Omron.Alranor.Modules.ServiceFrameworks;
 namespace Omron.Alranor.Modules.Ppp
 {
     /// <summary>電源復帰イベントを表すメッセージです。</summary>
-    public class ResumePowerEventMessage : MessageBase
+    public class ResumePowerEventMessage : MessageBase, IMessage
     {
         /// <summary>メッセージの種別を識別するID。</summary>
         public int EventType

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Omron.Alranor.Modules.Ppp.Properties;
 using Omron.Alranor.Modules.ServiceFrameworks;
 using Omron.Alranor.Modules.Device;
-using RasAPI;
+using static Omron.Alranor.Modules.Ppp.RasAPI;
 
 namespace Omron.Alranor.Modules.Ppp
 {

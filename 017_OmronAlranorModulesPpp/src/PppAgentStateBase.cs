@@ -3,7 +3,7 @@ using Omron.Alranor.Modules.ServiceFrameworks;
 
 namespace Omron.Alranor.Modules.Ppp
 {
-    public abstract class PppAgentStateBase
+    public abstract class PppAgentStateBase : IPppAgentState
     {
         protected PppAgentContextBase context;
 

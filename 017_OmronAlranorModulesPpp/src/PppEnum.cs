@@ -205,6 +205,12 @@ namespace Omron.Alranor.Modules.Ppp
         /// 切断中です。
         /// </summary>
         Disconnecting,
+
+        // The dial worker's states (018 RasConnection.Status).
+        Unknown,
+        WaitingAccept,
+        NegotiateAccept,
+        Accepted,
     }
 
 
@@ -240,7 +246,18 @@ namespace Omron.Alranor.Modules.Ppp
         /// <remarks>他のプロトコルの折衝が終了し、紐付いたIPアドレスでの通信が可能な状態となります。</remarks>
         Connected = 32,
         /// <summary>切断試行状態です。</summary>
-        Disconnecting = 64
+        Disconnecting = 64,
+
+        // Names the WCF host (Connecting), the USB agent (RasLinkDown) and the SystemLibrary's USB
+        // network (the rest) use for these states.
+        Connecting = Negotiate,
+        RasLinkDown = Negotiate,
+        Activating = Negotiate,
+        Active = Connected,
+        Deactivating = Disconnecting,
+        AddressAvail = Idle,
+        AddingIPAddress = 256,
+        RemovingIPAddress = 512
     }
 
     /// <summary>

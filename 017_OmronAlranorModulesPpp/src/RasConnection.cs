@@ -1,4 +1,4 @@
-using RasAPI;
+using static Omron.Alranor.Modules.Ppp.RasAPI;
 
 using Omron.Alranor.Modules.Ppp.Properties;
 

@@ -24,7 +24,7 @@ namespace Omron.Alranor.Modules.Ppp
             // with no separator, so that variable must end in a backslash.
             PppLogger.SettingsTrace.Trace("PppSettings Loading xml file.");
             // 設定ファイル読み込み
-            string getPath = System.Environment.GetEnvironmentVariable("SystemFolder_Omron", System.EnvironmentVariableTarget.Machine) + @"PppService\Omron.Alranor.Modules.Ppp.PppSettings.xml";
+            string getPath = System.Environment.GetEnvironmentVariable("SystemFolder_Omron", System.EnvironmentVariableTarget.Machine) + @"PppService\Omron.Alranor.Modules.Ppp.PppSettings.xml".Replace('\\', System.IO.Path.DirectorySeparatorChar);
 
             // A missing file is reported with SettingFileNotFound; any other load or parse failure
             // below is reported as SettingFileFormat.

@@ -126,6 +126,10 @@ namespace Omron.Alranor.Modules.Ppp
 
                     //Disconnect RAS connection.
                     this.context.Ras.Disconnect();
+
+                    // Disconnect returns once the line is hung up, and the dial worker reports
+                    // only line drops, so Disconnecting handles the end of the line here.
+                    this.context.CurrentState.OnRasDisconnected();
                 }
                 catch (PppException exception)
                 {

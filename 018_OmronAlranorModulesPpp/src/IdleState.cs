@@ -124,26 +124,27 @@ namespace Omron.Alranor.Modules.Ppp
                 }
                 catch (PppException exception)
                 {
+                    //Set PppException.
+                    this.context.Error = exception;
+
                     //Call IAgent.Connect method asynchronous end.
                     if (this.context.ConnectAsyncResult != null)
                     {
                         // Unlike the other handlers, a failure here aborts the pending Connect,
                         // because no RAS callback will complete it; the state stays Negotiate.
+                        // The error is set first: the aborted caller reads it.
                         this.context.ConnectAsyncResult.OnAborted();
                     }
-
-                    //Set PppException.
-                    this.context.Error = exception;
                 }
                 catch (Exception exception)
                 {
+                    this.context.Error = new PppException(0, 65535u, exception);
+
                     //Call IAgent.Connect method asynchronous end.
                     if (this.context.ConnectAsyncResult != null)
                     {
                         this.context.ConnectAsyncResult.OnAborted();
                     }
-
-                    this.context.Error = new PppException(0, 65535u, exception);
                 }
             }
         }

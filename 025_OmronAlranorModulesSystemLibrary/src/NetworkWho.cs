@@ -302,6 +302,8 @@ namespace Omron.Alranor.Modules.SystemLibrary
             // A broadcast may draw many replies at once, so a larger receive buffer keeps
             // datagrams from being dropped before they are read.
             udpclient.Client.ReceiveBufferSize = 65536;
+            // Linux refuses a subnet-directed broadcast from a socket not allowed to broadcast.
+            udpclient.EnableBroadcast = true;
 
             NetworkWhoFinsCommand netwho = new NetworkWhoFinsCommand(mIPAddress);
             byte[] sendBytes = netwho.Build(broadcast, mid);

@@ -188,8 +188,8 @@ namespace Omron.Alranor.Modules.SystemLibrary
 								macAddress = macAddress.Insert(6, "_");
 
 								subnetMask = childNode.Attributes["subnetMask"].Value;
-								// The device IP comes from autoipAddress, while the address
-								// attribute of Node is passed separately as the node address.
+								// The AutoIP address becomes the node's link-local address; the
+								// address attribute of Node is the node address.
 								ipAddress = childNode.Attributes["autoipAddress"].Value;
                                 break;
 
@@ -203,12 +203,12 @@ namespace Omron.Alranor.Modules.SystemLibrary
 				}
 
 				IPAddressNode node = new IPAddressNode(
-					System.Net.IPAddress.Parse(ipAddress),
 					System.Net.IPAddress.Parse(address),
 					System.Net.IPAddress.Parse(subnetMask),
+					System.Net.IPAddress.Parse(ipAddress),
 					name,
-					modelName,
 					version,
+					modelName,
 					ushort.Parse(productId),
 					macAddress);
 

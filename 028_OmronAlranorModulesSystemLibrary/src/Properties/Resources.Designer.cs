@@ -73,5 +73,14 @@ namespace Omron.Alranor.Modules.SystemLibrary.Properties {
                 return ResourceManager.GetString("ErrQueryArgument", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///  The CPU unit is not connected ({0}) に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string ErrorNotConnected {
+            get {
+                return ResourceManager.GetString("ErrorNotConnected", resourceCulture);
+            }
+        }
     }
 }

@@ -728,7 +728,7 @@ namespace Power_Supply_Monitoring_Tool.Model
             _prj_._device_[device].data.connectType = info.connectType;
             // Address, mask and gateway are copied only for a fixed IP. For other connect types,
             // the previously stored values are left as they were.
-            if (info.connectType == ConnectType.CONNECT_TYPE_FIXEDIP)
+            if (info.connectType == ConnectType.FixedIPAddress)
             {
                 _prj_._device_[device].data.ipAddress = info.ipAddress;
                 _prj_._device_[device].data.subnetmask = info.subnetmask;
@@ -796,7 +796,7 @@ namespace Power_Supply_Monitoring_Tool.Model
             _logTargetID_ = new List<int>();
             _logTarget_ = new List<LoggingTargetInformation>();
 
-            foreach (Group g in _prj_._group_)
+            foreach (ProjectData.Group g in _prj_._group_)
             {
                 foreach (int d in g.registeredDevice)
                 {
@@ -855,7 +855,7 @@ namespace Power_Supply_Monitoring_Tool.Model
                 startData[i] = new List<string>();
             }
 
-            foreach (Group g in _prj_._group_)
+            foreach (ProjectData.Group g in _prj_._group_)
             {
                 foreach (int d in g.registeredDevice)
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;
-using Power_Supply_Monitoring_Tool.ViewPart;
 using Power_Supply_Monitoring_Tool.Model;
 
 namespace Power_Supply_Monitoring_Tool.ViewModel

@@ -1026,7 +1026,7 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
         /// </summary>
         public void SetResultMessage(string _message)
         {
-            if(deratingState == DeratingState.DontShowGraph_Internal_CheckList)
+            if(deratingState == DeratingState.DontShowGraph_Wait)
             {
                 VisibleStayIcon = Visibility.Visible;
                 VisibleWarnIcon = Visibility.Hidden;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Power_Supply_Monitoring_Tool.Properties.Resources_Tree;
 using System.Windows;
 
 using System.Windows.Controls;

@@ -1,0 +1,9 @@
+namespace Omron.Alranor.Modules.Messaging
+{
+    /// <summary>
+    /// Options of a connection (no connection supports any yet).
+    /// </summary>
+    public interface IConnectionOptions
+    {
+    }
+}
