@@ -31,6 +31,12 @@ namespace Omron.Alranor.Modules.Serial
         RequestingPortClosedError = 524,
         /// <summary>次の状態へ遷移</summary>
         MoveNextState = 1025,
+
+        // Names the agent and connection code (022) uses for the same errors.
+        FailedRequest = RequestingError,
+        FailedWriting = WritingError,
+        FailedReading = ReadingError,
+        FailedStateTransition = MoveNextState,
     }
 
     /// <summary>
@@ -85,6 +91,8 @@ namespace Omron.Alranor.Modules.Serial
         DeviceChangeNotifierRasCannotStarting = 0x406,
         /// <summary>エージェントライブラリがない</summary>
         AgentLiblaryNotFound = 0x501,
+        /// <summary>The name the agent code (022) uses for a missing plug-in library.</summary>
+        NotFound = AgentLiblaryNotFound,
         /// <summary>エージェント復帰</summary>
         AgentManagerResume = 0x502,
         /// <summary>エージェント復帰失敗</summary>
@@ -116,6 +124,11 @@ namespace Omron.Alranor.Modules.Serial
         OutOfRangeLength = 2,
         /// <summary>チェックサムが一致しない</summary>
         UnmatchedCheckSum = 3,
+
+        // Names the Toolbus code (024) uses for the same errors.
+        Logical = InvalidHeaderCode,
+        Length = OutOfRangeLength,
+        CheckSum = UnmatchedCheckSum,
     }
 
     /// <summary>

@@ -13,6 +13,11 @@ namespace Omron.Alranor.Modules.Serial
     {
         #region フィールド
         /// <summary>
+        /// Base of the service's own detail codes (ExceptionCodeSeed | 0x302 is ServiceError.WcfService).
+        /// </summary>
+        public const uint ExceptionCodeSeed = 0;
+
+        /// <summary>
         /// ログ出力対象
         /// </summary>
         private static readonly SerialExceptionTrace Logger = new SerialExceptionTrace("Serial_Exception");

@@ -6,6 +6,7 @@ using System.Net.NetworkInformation;
 using Omron.Alranor.Modules.ServiceFrameworks;
 using System.Collections.Generic;
 using PacketDotNet;
+using ARPPacket = PacketDotNet.ArpPacket;
 
 namespace Omron.Alranor.Modules.AutoIP
 {

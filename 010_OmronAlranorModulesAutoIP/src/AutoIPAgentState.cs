@@ -11,7 +11,7 @@ namespace Omron.Alranor.Modules.AutoIP
     /// <summary>
     /// ExtNetManager AutoIP のState基底クラス
     /// </summary>
-    abstract class AutoIpAgentStateBase
+    abstract class AutoIpAgentStateBase : IAutoIPAgentState
     {
         protected AutoIPAgentContext mContext;
 

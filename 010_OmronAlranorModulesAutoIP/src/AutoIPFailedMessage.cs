@@ -26,7 +26,7 @@ namespace Omron.Alranor.Modules.AutoIP
 		{
 			get
 			{
-				return (int)MessageType.AutoIPFailed;
+				return (int)AutoIpEventType.AutoIPFailed;
 			}
 		}
 

@@ -154,7 +154,7 @@ namespace Omron.Alranor.Modules.AutoIP
 			try
 			{
 				publisherHost = new ServiceHost(typeof(AutoIpSubscriptionService));
-				publisherHost.AddServiceEndpoint(typeof(IAutoIpSubscriptionService), autoIpWcfSetting.GetBinding(), "net.pipe://localhost/Omron.Alranor.Modules.AutoIP.Subscription/");
+				publisherHost.AddServiceEndpoint(typeof(IAutoIpSubscriptionService), autoIpWcfSetting.GetBinding(), autoIpWcfSetting.GetAddress("net.pipe://localhost/Omron.Alranor.Modules.AutoIP.Subscription/"));
 				publisherHost.Description.Behaviors.Add(autoIpWcfSetting.GetServiceThrottlingBehavior());
 				publisherHost.Open();
 				AutoIpLogger.ServiceTrace.TraceInformation("Opened Publish WCF");
@@ -168,7 +168,7 @@ namespace Omron.Alranor.Modules.AutoIP
 			try
 			{
 				autoIpServiceHost = new ServiceHost(typeof(AutoIpService));
-				autoIpServiceHost.AddServiceEndpoint(typeof(IAutoIpService), autoIpWcfSetting.GetBinding(), "net.pipe://localhost/Omron.Alranor.Modules.AutoIP/");
+				autoIpServiceHost.AddServiceEndpoint(typeof(IAutoIpService), autoIpWcfSetting.GetBinding(), autoIpWcfSetting.GetAddress("net.pipe://localhost/Omron.Alranor.Modules.AutoIP/"));
 				autoIpServiceHost.Description.Behaviors.Add(autoIpWcfSetting.GetServiceThrottlingBehavior());
 				autoIpServiceHost.Open();
 				AutoIpLogger.ServiceTrace.TraceInformation("Opened Service WCF");

@@ -26,7 +26,7 @@ namespace Omron.Alranor.Modules.AutoIP
 		{
 			get
 			{
-				return (int)MessageType.LinkDown;
+				return (int)AutoIpEventType.LinkDown;
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using Omron.Alranor.Modules.ServiceFrameworks;
 
 namespace Omron.Alranor.Modules.AutoIP
 {

@@ -830,7 +830,6 @@ namespace Omron.Alranor.Modules.Messaging
             if (serialAgent == null)
                 return;
             serialAgent.Close();
-            serialAgent = null;
         }
 
         private void AgentDispose()
@@ -838,6 +837,7 @@ namespace Omron.Alranor.Modules.Messaging
             if (serialAgent == null)
                 return;
             serialAgent.Dispose();
+            serialAgent = null;
         }
 
         private IResponse AgentRequest(byte[] sdata, int timeout, NxrRequestType requestType)

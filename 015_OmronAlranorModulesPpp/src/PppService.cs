@@ -45,7 +45,8 @@ namespace Omron.Alranor.Modules.Ppp
         /// </summary>
         public void Dispose()
         {
-            GetGroups();
+            // Nothing to release: each call opens and closes its own channel. (Reading the
+            // settings here made the finalizer throw, ending the process, when they are absent.)
         }
         #endregion
 

@@ -238,7 +238,7 @@ namespace Omron.Alranor.Modules.Serial
         {
             // The folder value is joined with no separator added, so it must already end in a
             // backslash. If the variable is unset, the path is relative.
-            string file = Environment.GetEnvironmentVariable("SystemFolder_Omron", EnvironmentVariableTarget.Machine) + @"SerialService\Omron.Alranor.Modules.Serial.Nxr.xml";
+            string file = Environment.GetEnvironmentVariable("SystemFolder_Omron", EnvironmentVariableTarget.Machine) + @"SerialService\Omron.Alranor.Modules.Serial.Nxr.xml".Replace('\\', Path.DirectorySeparatorChar);
             if (!File.Exists(file))
             {
                 throw new SerialException(

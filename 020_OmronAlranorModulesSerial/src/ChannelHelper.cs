@@ -24,7 +24,7 @@ namespace Omron.Alranor.Modules.Serial
         /// <returns>The target endpoint address.</returns>
         public static EndpointAddress GetEndpointAddress()
         {
-            return new EndpointAddress(Setting.EndPoint);
+            return new EndpointAddress(Setting.GetAddress(Setting.EndPoint));
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Omron.Alranor.Modules.Serial
             {
                 proxy = factory.CreateChannel(GetEndpointAddress());
 
-                proxy.Open(Setting.OpenTimeout);
+                ((ICommunicationObject)proxy).Open(Setting.OpenTimeout);
 
                 // The proxy only lives for this call, so the block must not keep it or use it
                 // after it returns.
@@ -75,8 +75,8 @@ namespace Omron.Alranor.Modules.Serial
             {
                 if (proxy != null)
                 {
-                    proxy.Abort();
-                    proxy.Close();
+                    ((ICommunicationObject)proxy).Abort();
+                    ((ICommunicationObject)proxy).Close();
                 }
 
                 factory.Close();

@@ -383,8 +383,8 @@ namespace Omron.Alranor.Modules.Serial
                     async.Dispose();
                     // The proxy is aborted before Close, so no graceful WCF shutdown is tried for
                     // this per-call channel.
-                    proxy.Abort();
-                    proxy.Close();
+                    ((ICommunicationObject)proxy).Abort();
+                    ((ICommunicationObject)proxy).Close();
                     factory.Close();
                 }
             }
@@ -456,8 +456,8 @@ namespace Omron.Alranor.Modules.Serial
                 finally
                 {
                     async.Dispose();
-                    proxy.Abort();
-                    proxy.Close();
+                    ((ICommunicationObject)proxy).Abort();
+                    ((ICommunicationObject)proxy).Close();
                     factory.Close();
                 }
             }
@@ -552,8 +552,8 @@ namespace Omron.Alranor.Modules.Serial
                 finally
                 {
                     async.Dispose();
-                    proxy.Abort();
-                    proxy.Close();
+                    ((ICommunicationObject)proxy).Abort();
+                    ((ICommunicationObject)proxy).Close();
                     factory.Close();
                 }
 
@@ -598,8 +598,8 @@ namespace Omron.Alranor.Modules.Serial
             try
             {
                 // A factory left over from an earlier call that is not open is closed before it is
-                // replaced.
-                if (factory != null && factory.State != CommunicationState.Opened)
+                // replaced (closing it twice throws under Mono).
+                if (factory != null && factory.State != CommunicationState.Opened && factory.State != CommunicationState.Closed)
                 {
                     factory.Close();
                 }
@@ -608,7 +608,7 @@ namespace Omron.Alranor.Modules.Serial
 
                 var proxy = factory.CreateChannel(ChannelHelper.GetEndpointAddress());
 
-                proxy.Open(ChannelHelper.Setting.OpenTimeout);
+                ((ICommunicationObject)proxy).Open(ChannelHelper.Setting.OpenTimeout);
 
                 return proxy;
             }

@@ -89,24 +89,24 @@ namespace Omron.Alranor.Modules.Serial
 
                         if (mFactory == null)
                         {
-                            mFactory = new DuplexChannelFactory<ISerialSubscriptionService>(mContext, new NetNamedPipeBinding());
+                            mFactory = new DuplexChannelFactory<ISerialSubscriptionService>(mContext, ChannelHelper.Setting.GetBinding());
                         }
 
                         // A faulted or closed proxy is rebuilt, and the reference count is reset
                         // to match the new channel.
-                        if (mProxy == null || mProxy.State != CommunicationState.Opened)
+                        if (mProxy == null || ((ICommunicationObject)mProxy).State != CommunicationState.Opened)
                         {
-                            EndpointAddress p = new EndpointAddress(SerialWcfSetting.SubscriptionEndPoint);
+                            EndpointAddress p = new EndpointAddress(ChannelHelper.Setting.GetAddress(SerialWcfSetting.SubscriptionEndPoint));
 
                             mProxy = mFactory.CreateChannel(p);
 
                             // A timeout of MaxValue makes the open wait as long as it takes for
                             // the service to answer.
-                            mProxy.Open(TimeSpan.MaxValue);
+                            ((ICommunicationObject)mProxy).Open(TimeSpan.MaxValue);
 
-                            mProxy.Faulted += new EventHandler(OnFaulted);
+                            ((ICommunicationObject)mProxy).Faulted += new EventHandler(OnFaulted);
 
-                            mProxy.Closed += new EventHandler(OnClosed);
+                            ((ICommunicationObject)mProxy).Closed += new EventHandler(OnClosed);
 
                             mReference = 0;
                         }
@@ -147,7 +147,8 @@ namespace Omron.Alranor.Modules.Serial
                     if (mReference == 0)
                     {
                         isStart = false;
-                        mProxy.Close();
+                        // Abort: under Mono a duplex channel's Close times out.
+                        ((ICommunicationObject)mProxy).Abort();
                     }
                 }
             }

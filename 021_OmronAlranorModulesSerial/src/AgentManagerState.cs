@@ -17,6 +17,19 @@ namespace Omron.Alranor.Modules.Serial
 	/// </summary>
 	internal class AgentManagerState : IAgentManagerState
 	{
+		/// <summary>
+		/// The messages the agent manager handles: the device change and power events.
+		/// </summary>
+		public enum MessageType
+		{
+			device_uninstalled = UsbEventType.DeviceUninstalled,
+			device_installed = UsbEventType.DeviceInstalled,
+			device_disconnected = UsbEventType.DeviceDisconnected,
+			device_connected = UsbEventType.DeviceConnected,
+			device_suspend = UsbEventType.SuspendPowerEvent,
+			device_resume = UsbEventType.ResumePowerEvent,
+		}
+
 		/// <summary class="summarytypography">
 		/// 名前を取得します。
 		/// </summary>
@@ -149,7 +162,7 @@ namespace Omron.Alranor.Modules.Serial
 
 					AgentSetting agentSetting = this.Context.SerialSettings.Devices.GetAgentSetting(usbDevice.Name, hardwareKey);
 
-					string dllpath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\" + agentSetting.Assembly;
+					string dllpath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), agentSetting.Assembly);
 					if (!File.Exists(dllpath))
 					{
 						throw new SerialException((uint) ExceptionSeed.CustomError, SerialException.ExceptionCodeSeed | 0x501, Resources.IDS_E_AgentLiblaryNotFound + " (" + agentSetting.Assembly + ")");

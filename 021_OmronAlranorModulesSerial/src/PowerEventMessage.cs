@@ -5,7 +5,7 @@ namespace Omron.Alranor.Modules.Serial
 	/// <summary class="summarytypography">
 	/// 電源変更を通知するメッセージを表します。
 	/// </summary>
-	public class PowerEventMessage : MessageBase
+	public class PowerEventMessage : MessageBase, IMessage
 	{
 
 		/// <summary class="summarytypography">

@@ -74,9 +74,9 @@ namespace Omron.Alranor.Modules.Serial
                 // unmatched group yields an empty array, not a fault.
                 foreach (ISerialAgent agent in AgentList.Values.Where(agent => agent.Group == group))
                 {
-                    // With all false, only agents in the Accepted or Initialized state are listed;
+                    // With all false, only accepted agents (Idle or Opened) are listed;
                     // with all true, every agent in the group is listed whatever its state.
-                    if ((all) || (agent.Status == SerialAgentStatus.Accepted) || (agent.Status == SerialAgentStatus.Initialized))
+                    if ((all) || (agent.Status == SerialAgentStatus.Idle) || (agent.Status == SerialAgentStatus.Opened))
                     {
                         names.Add(agent.AgentName);
                     }
@@ -230,6 +230,8 @@ namespace Omron.Alranor.Modules.Serial
             Logger.WcfTrace.TraceInformation("[SerialWcfHost] EndOpen() called.");
 
             ResponseData result = new ResponseData();
+            // Mono's dispatcher calls End before the agent has completed the operation.
+            asyncResult.AsyncWaitHandle.WaitOne();
             lock (locker)
             {
                 if (asyncResult != null)
@@ -317,6 +319,8 @@ namespace Omron.Alranor.Modules.Serial
             Logger.WcfTrace.TraceInformation("[SerialWcfHost] EndClose() called.");
 
             ResponseData result = new ResponseData();
+            // Mono's dispatcher calls End before the agent has completed the operation.
+            asyncResult.AsyncWaitHandle.WaitOne();
 
             lock (locker)
             {
@@ -403,6 +407,8 @@ namespace Omron.Alranor.Modules.Serial
             Logger.WcfTrace.TraceInformation("[SerialWcfHost] EndRequest() called.");
 
             ResponseData result = new ResponseData();
+            // Mono's dispatcher calls End before the agent has completed the operation.
+            asyncResult.AsyncWaitHandle.WaitOne();
             lock (locker)
             {
                 if (asyncResult != null)

@@ -29,12 +29,12 @@ namespace Omron.Alranor.Modules.Serial
 				// サービスIFを実装するインスタンスの作成
 				this.servicehost = new ServiceHost(typeof(SerialWcfHost));
 				this.servicehost.Description.Behaviors.Add(serialWcfSetting.GetServiceThrottlingBehavior());
-				this.servicehost.AddServiceEndpoint(typeof(ISerialWcfHost), binding, serialWcfSetting.EndPoint);
+				this.servicehost.AddServiceEndpoint(typeof(ISerialWcfHost), binding, serialWcfSetting.GetAddress(serialWcfSetting.EndPoint));
 				this.servicehost.Open();
 
 				this.subscriptionhost = new ServiceHost(typeof(SerialSubscriptionService));
 				this.subscriptionhost.Description.Behaviors.Add(serialWcfSetting.GetServiceThrottlingBehavior());
-				this.subscriptionhost.AddServiceEndpoint(typeof(ISerialSubscriptionService), binding, SerialWcfSetting.SubscriptionEndPoint);
+				this.subscriptionhost.AddServiceEndpoint(typeof(ISerialSubscriptionService), binding, serialWcfSetting.GetAddress(SerialWcfSetting.SubscriptionEndPoint));
 				this.subscriptionhost.Open();
 
 				Logger.WcfTrace.Trace("WcfHost Started.");

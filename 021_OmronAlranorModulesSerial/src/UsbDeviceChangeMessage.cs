@@ -6,7 +6,7 @@ namespace Omron.Alranor.Modules.Serial
 	/// <summary class="summarytypography">
 	/// USBデバイス状態変更通知メッセージを表します。
 	/// </summary>
-	public class UsbDeviceChangeMessage : MessageBase
+	public class UsbDeviceChangeMessage : MessageBase, IMessage
 	{
 		/// <summary class="summarytypography">
 		/// USBデバイスの変更を低レベルAPIから受け取った時の種類を取得します。

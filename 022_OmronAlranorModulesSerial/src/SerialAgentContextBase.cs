@@ -145,7 +145,7 @@ namespace Omron.Alranor.Modules.Serial
 
         private static ISerialConnection GetProtocol( ProtocolSetting protocol )
         {
-            string liblary = Path.GetDirectoryName( Assembly.GetEntryAssembly().Location ) + "\\" + protocol.Assembly;
+            string liblary = Path.Combine( Path.GetDirectoryName( Assembly.GetEntryAssembly().Location ), protocol.Assembly );
             if( !File.Exists( liblary ) )
             {
                 throw new SerialException( Facility.Service, ( uint )ServiceError.NotFound, "Liblary not found. (" + protocol.Assembly + ")" );

@@ -8,7 +8,7 @@ using System;
 
 namespace Omron.Alranor.Modules.Serial
 {
-    public abstract class SerialAgentStateBase
+    public abstract class SerialAgentStateBase : ISerialAgentState
     {
         /// <summary>
         /// コンストラクタ

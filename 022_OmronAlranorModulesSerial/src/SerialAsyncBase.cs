@@ -60,7 +60,7 @@ namespace Omron.Alranor.Modules.Serial
 
         int IMessage.EventType
         {
-            get { return (int)SerialInternalMessageID.Request; }
+            get { return (int)AgentEventType.Request; }
         }
 
         object[] IMessage.Args
@@ -75,7 +75,7 @@ namespace Omron.Alranor.Modules.Serial
 
         int IMessage.EventType
         {
-            get { return (int)SerialInternalMessageID.Uninstalled; }
+            get { return (int)AgentEventType.Uninstalled; }
         }
 
         object[] IMessage.Args
@@ -102,7 +102,7 @@ namespace Omron.Alranor.Modules.Serial
 
         int IMessage.EventType
         {
-            get { return (int)SerialInternalMessageID.Open; }
+            get { return (int)AgentEventType.Open; }
         }
 
         object[] IMessage.Args

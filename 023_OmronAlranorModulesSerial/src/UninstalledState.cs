@@ -27,7 +27,7 @@ namespace Omron.Alranor.Modules.Serial
             // still move it on, and so can a disconnect.
             get
             {
-                return SerialAgentStatus.UnInstalled;
+                return SerialAgentStatus.Uninstalled;
             }
         }
 

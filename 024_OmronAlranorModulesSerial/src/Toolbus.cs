@@ -217,7 +217,7 @@ namespace Omron.Alranor.Modules.Serial
         {
             // Plug-in assemblies are looked up beside the entry executable, not in the working
             // directory.
-            string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + "\\" + protocolType.Assembly;
+            string path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), protocolType.Assembly);
 
             if (false == System.IO.File.Exists(path))
             {

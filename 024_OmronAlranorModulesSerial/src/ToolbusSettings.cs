@@ -19,7 +19,7 @@ namespace Omron.Alranor.Modules.Serial
              * 設定ファイルパス生成
              *-------------------------------------------------------------*/
             string path = Environment.GetEnvironmentVariable("SystemFolder_Omron", EnvironmentVariableTarget.Machine) +
-                          "SerialService" + @"\" + "Omron.Alranor.Modules.Serial.Toolbus.xml";
+                          ("SerialService" + @"\" + "Omron.Alranor.Modules.Serial.Toolbus.xml").Replace('\\', Path.DirectorySeparatorChar);
 
             if (!File.Exists(path))
             {

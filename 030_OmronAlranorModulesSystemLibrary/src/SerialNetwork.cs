@@ -421,14 +421,14 @@ namespace Omron.Alranor.Modules.SystemLibrary
             {
                 switch (mAgent.Status)
                 {
-                    case SerialAgentStatus.Open:
-                    case SerialAgentStatus.Active:
+                    case SerialAgentStatus.Opened:
+                    case SerialAgentStatus.Idle:
                         return NetworkStatus.Connected;
-                    case SerialAgentStatus.NotFound:
+                    case SerialAgentStatus.Disconnected:
                         return NetworkStatus.NotConnected;
-                    case SerialAgentStatus.Close:
+                    case SerialAgentStatus.Uninstalled:
                         return NetworkStatus.NotRecognized;
-                    case SerialAgentStatus.Disabled:
+                    case SerialAgentStatus.Rejected:
                         return NetworkStatus.Disabled;
                     default:
                         return NetworkStatus.Unknown;

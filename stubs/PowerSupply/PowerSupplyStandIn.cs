@@ -56,6 +56,8 @@ namespace PowerSupplyStandIn
         public void Start()
         {
             _listener = new TcpListener(Address, 502);
+            // A unit that keeps its address after a reset listens there again at once.
+            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _listener.Start();
             TcpListener listener = _listener;
             new Thread(() =>

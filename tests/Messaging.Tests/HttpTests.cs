@@ -164,7 +164,7 @@ namespace Messaging.Tests
         }
 
         [Fact]
-        public void LicenceIsRefusedAndTheNoticeWrittenOncePerProcess()
+        public void LicenceIsRefusedAndEachConnectionWritesItsNoticeOncePerProcess()
         {
             string notices = Fresh.Run(() =>
             {
@@ -172,10 +172,13 @@ namespace Messaging.Tests
                 Console.SetError(error);
                 new HttpConnection();
                 new HttpConnection("http://127.0.0.1/");
+                new NxrConnection("nxr://0/;protocol=toolbus");
+                ConnectionFactory.CreateInstance("nxr://0/;protocol=toolbus;group=Coupler");
                 return error.ToString();
             });
-            Assert.Equal(1, notices.Split(new[] { "License notice:" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(2, notices.Split(new[] { "License notice:" }, StringSplitOptions.None).Length - 1);
             Assert.Contains("HttpConnection is not licensed", notices);
+            Assert.Contains("NxrConnection is not licensed", notices);
         }
 
         class OtherRequestType : IRequestType

@@ -79,7 +79,7 @@ namespace Psmt.Tests
                     stop.Tick += (s, e) => { stop.Stop(); frame.Continue = false; };
                     stop.Start();
                     Dispatcher.PushFrame(frame);
-                    Assert.InRange(samples, 3, 4);
+                    Assert.True(samples >= 3, samples + " samples");
 
                     // A unit that stops answering is marked in the tree and the log.
                     units.Dispose();

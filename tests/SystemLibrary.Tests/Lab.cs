@@ -26,6 +26,19 @@ namespace SystemLibrary.Tests
             string id = "sl" + Process.GetCurrentProcess().Id;
             Pc = id + "pc";
             Dev = id + "dev";
+            try
+            {
+                Setup();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        private void Setup()
+        {
             Shell("ip netns add " + Pc + " && ip netns add " + Dev
                 + " && ip link add slv0 netns " + Pc + " type veth peer name slv1 netns " + Dev
                 + " && ip link add sldown netns " + Pc + " type veth peer name sldown1 netns " + Pc
@@ -45,6 +58,7 @@ namespace SystemLibrary.Tests
             mPeers.Add(peer);
             Task<string> ready = peer.StandardOutput.ReadLineAsync();
             Assert.True(ready.Wait(15000) && ready.Result == "ready", "device stand-in did not start: " + arguments);
+            peer.StandardOutput.ReadToEndAsync();
         }
 
         /// <summary>Runs SysLibProbe in the "pc" namespace and returns its output lines.</summary>

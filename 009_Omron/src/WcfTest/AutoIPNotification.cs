@@ -34,12 +34,12 @@ namespace WcfTest {
                 }
                 if (mFactory == null)
                 {
-                    mFactory = new DuplexChannelFactory<Omron.Alranor.Modules.AutoIP.IAutoIpSubscriptionService>(mContext, new NetNamedPipeBinding());
+                    mFactory = new DuplexChannelFactory<Omron.Alranor.Modules.AutoIP.IAutoIpSubscriptionService>(mContext, new Omron.Alranor.Modules.AutoIP.AutoIpWcfSetting().GetBinding());
                 }
                 if (mProxy == null || ((IChannel)mProxy).State != CommunicationState.Opened)
                 {
                     // 通知のサブスクリプション
-                    EndpointAddress endpointAddress = new EndpointAddress("net.pipe://localhost/Omron.Alranor.Modules.AutoIP.Subscription/");
+                    EndpointAddress endpointAddress = new EndpointAddress(new Omron.Alranor.Modules.AutoIP.AutoIpWcfSetting().GetAddress("net.pipe://localhost/Omron.Alranor.Modules.AutoIP.Subscription/"));
                     mProxy = mFactory.CreateChannel(endpointAddress);
                     ((IChannel)mProxy).Open(TimeSpan.MaxValue);
                     // Faulted event の登録

@@ -97,8 +97,9 @@ static struct conn *ras_find_conn(void *h)
     return NULL;
 }
 
-/* Sets a Mono wait handle (the IntPtr of WaitHandle.Handle) from any thread. */
-static void ras_set_mono_event(void *handle)
+/* Sets a Mono wait handle (the IntPtr of WaitHandle.Handle), on a thread of its own: the dial
+ * thread has been into managed code through the dial callback and may not attach again. */
+static void *ras_set_mono_event_thread(void *handle)
 {
     void *(*root_domain)(void) = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
     void *(*attach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_attach");
@@ -107,13 +108,20 @@ static void ras_set_mono_event(void *handle)
     void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
     void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
     void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
-    if (!root_domain || !attach || !corlib || !class_from_name || !method_from_name || !invoke) return;
+    if (!root_domain || !attach || !corlib || !class_from_name || !method_from_name || !invoke) return NULL;
     void *thread = attach(root_domain());
     void *klass = class_from_name(corlib(), "System.Threading", "NativeEventCalls");
     void *method = klass ? method_from_name(klass, "SetEvent_internal", 1) : NULL;
     void *args[1] = { &handle };
     if (method) invoke(method, NULL, args, NULL);
     if (detach && thread) detach(thread);
+    return NULL;
+}
+
+static void ras_set_mono_event(void *handle)
+{
+    pthread_t thread;
+    if (pthread_create(&thread, NULL, ras_set_mono_event_thread, handle) == 0) pthread_join(thread, NULL);
 }
 
 /* Reads one line (up to \n) from the device; 0 at end of line or on error. */

@@ -16,6 +16,16 @@ namespace SysLibProbe
     {
         static int Main(string[] args)
         {
+            // The services' clients leave channels behind whose finalizers hold a process for up to
+            // a minute at its exit, so the probe ends itself once its output is out.
+            int code = Run(args);
+            Console.Out.Flush();
+            System.Diagnostics.Process.GetCurrentProcess().Kill();
+            return code;
+        }
+
+        static int Run(string[] args)
+        {
             try
             {
                 if (args[0] == "monitor") return Monitor.Run(args[1], args.Length > 2 ? args[2] : null);
@@ -29,7 +39,7 @@ namespace SysLibProbe
                     foreach (string t in browser.GetNetworkTypes()) Console.WriteLine(t);
                     return 0;
                 }
-                foreach (INetwork network in browser.GetNetworks(type, job == "all"))
+                foreach (INetwork network in browser.GetNetworks(type, job == "all" || job == "activate" || job == "inactivate" || job == "refresh"))
                 {
                     Console.WriteLine("network {0}|{1}|{2}|{3}|{4}", network.Name, network.InterfaceAddress, network.InterfaceSubnet, network.Status, network.Active);
                     if (job == "discover" && network.Status == NetworkStatus.Connected)
@@ -40,7 +50,7 @@ namespace SysLibProbe
                     {
                         ManualResetEvent finished = new ManualResetEvent(false);
                         network.NodeFound += (s, e) => Print("found " + e.AsyncState, e.Node);
-                        network.DiscoveryFinished += (s, e) => { Console.WriteLine("finished {0} {1}", e.AsyncState, e.Result); finished.Set(); };
+                        network.DiscoveryFinished += (s, e) => { Console.WriteLine("finished {0} {1}{2}", e.AsyncState, e.Result, e.Error == null ? "" : " " + e.Error.Message); finished.Set(); };
                         Stopwatch watch = Stopwatch.StartNew();
                         IDiscoveryAsyncResult result = extra == null ? network.StartDiscovery(network.Name, timeout) : network.StartDiscovery(network.Name, timeout, extra);
                         if (job == "abort")

@@ -1,0 +1,208 @@
+// Stand-in for an "OMRON USB DirectLine" device: a controller plugged in by USB, seen by Windows as
+// a modem, that answers a PPP dial-up. This machine has none, so:
+//   DirectLineDevice [--name "OMRON USB DirectLine #2"] [--id USB\VID_0590&PID_0088\1]
+//                    [--port COM3] [--product NJ501-1500] [--info Full]
+//                    [--address 127.0.77.2] [--pc 127.0.77.1]
+// plugs the device in while it runs: it writes the device's registry keys (Device Parameters of
+// the device under HKLM\SYSTEM\CurrentControlSet\Enum\<id>, its driver key, in the registry of
+// MONO_REGISTRY_PATH), lists it in the SetupAPI stand-in's device file (MODEM class) and opens its
+// modem line, the Unix socket $DIRECTLINE_DIR/<name> (default folder /tmp/directline) that the
+// rasapi32 stand-in dials. A dial ("ATD...") is answered "CONNECT" and then "IP <pc> <address>":
+// the PC side and device side addresses of the link (loopback addresses by default, which need
+// no set-up here). One line at a time; the line ends when either side closes it. It prints
+// "ready" once plugged in; Ctrl+C (SIGINT) or "quit" on its input unplugs it and ends it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Microsoft.Win32;
+
+namespace DirectLineDevice
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            var options = new Dictionary<string, string>
+            {
+                { "--name", "OMRON USB DirectLine" }, { "--id", @"USB\VID_0590&PID_0088\1" }, { "--port", "COM3" },
+                { "--product", "NJ501-1500" }, { "--info", "Full" }, { "--address", "127.0.77.2" }, { "--pc", "127.0.77.1" },
+            };
+            for (int i = 0; i < args.Length; i += 2)
+            {
+                if (!options.ContainsKey(args[i]) || i + 1 == args.Length)
+                {
+                    Console.Error.WriteLine("usage: DirectLineDevice [--name NAME] [--id DEVICE-ID] [--port COMn] [--product NAME] [--info Full] [--address DEVICE-IP] [--pc PC-IP]");
+                    return 2;
+                }
+                options[args[i]] = args[i + 1];
+            }
+            var device = new Device(options);
+            device.Plug();
+            var done = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit") { }
+                if (line != null) done.Set();
+            }) { IsBackground = true }.Start();
+            Console.WriteLine("ready");
+            done.WaitOne();
+            device.Unplug();
+            return 0;
+        }
+    }
+
+    class Device
+    {
+        readonly string name, id, port, product, info, address, pc, socketPath, driver;
+        Socket listener;
+
+        public Device(Dictionary<string, string> options)
+        {
+            name = options["--name"];
+            id = options["--id"];
+            port = options["--port"];
+            product = options["--product"];
+            info = options["--info"];
+            address = options["--address"];
+            pc = options["--pc"];
+            string dir = Environment.GetEnvironmentVariable("DIRECTLINE_DIR");
+            socketPath = Path.Combine(string.IsNullOrEmpty(dir) ? "/tmp/directline" : dir, name);
+            driver = @"{4d36e96d-e325-11ce-bfc1-08002be10318}\" + port.Replace("COM", "").PadLeft(4, '0');
+        }
+
+        string EnumKey
+        {
+            get { return @"SYSTEM\CurrentControlSet\Enum\" + id; }
+        }
+
+        public void Plug()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(EnumKey + @"\Device Parameters"))
+            {
+                key.SetValue("PortName", port);
+                key.SetValue("Product", product);
+                key.SetValue("DeviceInfo", info);
+                key.SetValue("DeviceStatus", 1);   // the driver's "enabled" (DeviceState.Enabled)
+            }
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Class\" + driver))
+            {
+                key.SetValue("AttachedTo", port);
+                key.SetValue("UserInit", "");
+            }
+            DeviceList.Set(id, "MODEM|" + id + "|OMRON USB DirectLine|" + name + "|" + driver + "|OMRON|usbser|present");
+
+            Directory.CreateDirectory(Path.GetDirectoryName(socketPath));
+            File.Delete(socketPath);
+            listener = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
+            listener.Bind(new Mono.Unix.UnixEndPoint(socketPath));
+            listener.Listen(1);
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Unplug()
+        {
+            listener.Close();
+            File.Delete(socketPath);
+            // Unplugged: still installed, absent, and its driver reports it disabled.
+            DeviceList.Set(id, "MODEM|" + id + "|OMRON USB DirectLine|" + name + "|" + driver + "|OMRON|usbser|absent");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(EnumKey + @"\Device Parameters"))
+            {
+                key.SetValue("DeviceStatus", 2);
+            }
+        }
+
+        void Serve()
+        {
+            while (true)
+            {
+                Socket line;
+                try
+                {
+                    line = listener.Accept();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                using (line)
+                using (var stream = new NetworkStream(line))
+                {
+                    try
+                    {
+                        string command = ReadCommand(stream);
+                        if (command == null || !command.StartsWith("ATD", StringComparison.OrdinalIgnoreCase))
+                        {
+                            Write(stream, "ERROR\r\n");
+                            continue;
+                        }
+                        Console.WriteLine("dialled " + command.Substring(3) + ": link " + pc + " - " + address);
+                        Write(stream, "CONNECT\r\n" + "IP " + pc + " " + address + "\r\n");
+                        byte[] buffer = new byte[256];
+                        while (stream.Read(buffer, 0, buffer.Length) > 0) { }
+                        Console.WriteLine("hung up");
+                    }
+                    catch (IOException)
+                    {
+                        Console.WriteLine("hung up");
+                    }
+                }
+            }
+        }
+
+        static string ReadCommand(Stream stream)
+        {
+            var text = new StringBuilder();
+            int b;
+            while ((b = stream.ReadByte()) >= 0 && b != '\r' && b != '\n')
+            {
+                text.Append((char)b);
+            }
+            return b < 0 ? null : text.ToString();
+        }
+
+        static void Write(Stream stream, string text)
+        {
+            byte[] bytes = Encoding.ASCII.GetBytes(text);
+            stream.Write(bytes, 0, bytes.Length);
+        }
+    }
+
+    /// <summary>
+    /// The device's line in the SetupAPI stand-in's device list ($OMRON_DEVICE_LIST, default
+    /// /tmp/omron-devices.list): class|instance id|description|friendly name|driver|mfg|service|present.
+    /// </summary>
+    static class DeviceList
+    {
+        static string File
+        {
+            get
+            {
+                string file = Environment.GetEnvironmentVariable("OMRON_DEVICE_LIST");
+                return string.IsNullOrEmpty(file) ? "/tmp/omron-devices.list" : file;
+            }
+        }
+
+        public static void Set(string id, string line)
+        {
+            var lines = new List<string>();
+            if (System.IO.File.Exists(File))
+            {
+                foreach (string l in System.IO.File.ReadAllLines(File))
+                {
+                    string[] fields = l.Split('|');
+                    if (fields.Length < 2 || !string.Equals(fields[1], id, StringComparison.OrdinalIgnoreCase))
+                    {
+                        lines.Add(l);
+                    }
+                }
+            }
+            lines.Add(line);
+            System.IO.File.WriteAllLines(File, lines.ToArray());
+        }
+    }
+}

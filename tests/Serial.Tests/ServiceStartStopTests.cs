@@ -1,0 +1,43 @@
+using System.IO;
+using Omron.Alranor.Modules.Serial;
+using Xunit;
+
+namespace Serial.Tests
+{
+    /// <summary>
+    /// The service's start and stop under mono-service, as its clients see them.
+    /// </summary>
+    public class ServiceStartStopTests
+    {
+        [Fact]
+        public void StoppingTheServiceEndsItAndItsClientsAreToldItDoesNotRun()
+        {
+            using (var lab = new SerialLab())
+            {
+                lab.Plug("COM7");
+                lab.StartService();
+                SerialLab.Within(10000, () => new SerialService().GetAgents("Coupler", true).Length == 1);
+                Assert.True(lab.StopService(), "the service did not end");
+                Assert.False(File.Exists(lab.LockFile));
+                var error = Assert.Throws<SerialException>(() => new SerialService().GetError());
+                Assert.Equal((uint)ServiceError.ServiceNotRunning, error.ErrorInfo.DetailCode);
+            }
+        }
+
+        [Fact]
+        public void AnErrorOnStartIsKeptAndReturnedByGetError()
+        {
+            using (var lab = new SerialLab())
+            {
+                // Run from a folder without SerialService/: the settings are missing.
+                string empty = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                Directory.CreateDirectory(empty);
+                lab.StartService(empty);
+                ErrorInformation error = new SerialService().GetError();
+                Assert.Equal((uint)SubCode.Service, error.SubCode);
+                Assert.Equal((uint)ServiceError.SettingFileNotFound, error.DetailCode);
+                Assert.True(lab.StopService(), "the service did not end");
+            }
+        }
+    }
+}
