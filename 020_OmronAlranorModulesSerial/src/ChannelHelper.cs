@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using Omron.Alranor.Modules.ServiceFrameworks;
 
 namespace Omron.Alranor.Modules.Serial
 {
@@ -53,13 +54,11 @@ namespace Omron.Alranor.Modules.Serial
 
             ISerialWcfHost proxy = null;
 
-            ChannelFactory<ISerialWcfHost> factory = CreateChannelFactory();
+            ChannelFactory<ISerialWcfHost> factory = null;
 
             try
             {
-                proxy = factory.CreateChannel(GetEndpointAddress());
-
-                ((ICommunicationObject)proxy).Open(Setting.OpenTimeout);
+                proxy = WcfSetting.Open(() => (factory = CreateChannelFactory()).CreateChannel(GetEndpointAddress()), Setting.OpenTimeout);
 
                 // The proxy only lives for this call, so the block must not keep it or use it
                 // after it returns.
@@ -79,7 +78,10 @@ namespace Omron.Alranor.Modules.Serial
                     ((ICommunicationObject)proxy).Close();
                 }
 
-                factory.Close();
+                if (factory != null)
+                {
+                    factory.Close();
+                }
             }
         }
 

@@ -46,7 +46,12 @@ namespace Omron.Alranor.Modules.Serial
         /// </summary>
         ~SerialAgent()
         {
-            Dispose();
+            // Not at the process's exit: the Close call to the service cannot complete then (under
+            // Mono no thread is left to run its callback), and the exit would wait for it ~40 s.
+            if (!Environment.HasShutdownStarted)
+            {
+                Dispose();
+            }
         }
 
         /// <summary>
@@ -54,8 +59,8 @@ namespace Omron.Alranor.Modules.Serial
         /// </summary>
         public virtual void Dispose()
         {
-            // The finalizer also calls this, so on the finalizer thread Close may try to reach the
-            // service.
+            // The finalizer also calls this while the process runs, so Close may reach the service
+            // from the finalizer thread.
             if (!IsDisposed)
             {
                 Dispose(false);
@@ -604,13 +609,8 @@ namespace Omron.Alranor.Modules.Serial
                     factory.Close();
                 }
 
-                factory = ChannelHelper.CreateChannelFactory();
-
-                var proxy = factory.CreateChannel(ChannelHelper.GetEndpointAddress());
-
-                ((ICommunicationObject)proxy).Open(ChannelHelper.Setting.OpenTimeout);
-
-                return proxy;
+                return WcfSetting.Open(() => (factory = ChannelHelper.CreateChannelFactory()).CreateChannel(ChannelHelper.GetEndpointAddress()),
+                    ChannelHelper.Setting.OpenTimeout);
             }
             catch (Exception exception)
             {

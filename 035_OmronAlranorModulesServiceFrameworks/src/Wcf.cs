@@ -18,6 +18,7 @@ using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.Threading;
 using Microsoft.Win32;
 
 namespace Omron.Alranor.Modules.ServiceFrameworks
@@ -137,6 +138,45 @@ namespace Omron.Alranor.Modules.ServiceFrameworks
             throttle.MaxConcurrentInstances = MaxConcurrentInstances;
             throttle.MaxConcurrentSessions = MaxConcurrentSessions;
             return throttle;
+        }
+
+        /// <summary>
+        /// Opens the channel that create makes (each time with a factory of its own), within timeout.
+        /// Under Mono a net.tcp channel's Open ignores its timeout while it waits for the service's
+        /// answer, and the service's listener now and then loses a connection that it accepts while
+        /// an earlier session is closing, so that wait never ends: an attempt that has no answer
+        /// after one second (then two, four, ...) is aborted and made again on a new connection.
+        /// </summary>
+        public static TChannel Open<TChannel>(Func<TChannel> create, TimeSpan timeout)
+        {
+            DateTime end = timeout == TimeSpan.MaxValue ? DateTime.MaxValue : DateTime.UtcNow + timeout;
+            for (TimeSpan wait = TimeSpan.FromSeconds(1); ; wait += wait)
+            {
+                TChannel channel = create();
+                ICommunicationObject opening = (ICommunicationObject)channel;
+                TimeSpan left = end - DateTime.UtcNow;
+                bool last = left <= wait;
+                int state = 0; // 1: Open ended first, 2: the timer aborted it first
+                using (new Timer(_ => { if (Interlocked.CompareExchange(ref state, 2, 0) == 0) opening.Abort(); }, null,
+                    !IsMono ? Timeout.InfiniteTimeSpan : last ? (left > TimeSpan.Zero ? left : TimeSpan.Zero) : wait, Timeout.InfiniteTimeSpan))
+                {
+                    try
+                    {
+                        opening.Open(timeout);
+                    }
+                    catch (Exception) when (Interlocked.CompareExchange(ref state, 1, 0) == 2)
+                    {
+                    }
+                    if (Interlocked.CompareExchange(ref state, 1, 0) == 0)
+                    {
+                        return channel;
+                    }
+                }
+                if (last)
+                {
+                    throw new TimeoutException("The channel was not opened within " + timeout + ".");
+                }
+            }
         }
 
         private static int Read(RegistryKey key, string name, int defaultValue)

@@ -3,8 +3,9 @@
 //   DevicePeers fins [--port 9600] CONTROLLER...
 //     controllers answering the FINS "network who" query (MRC/SRC 27 68) on UDP. Each CONTROLLER is
 //     IP/MASK,MODEL,VERSION,NAME[,MAC[,HTTPPORT[,LINKLOCAL]]]; each listens on IP:port, and on the
-//     subnet broadcast address. A query to a controller's address is answered by it, a broadcast
-//     by every controller of that subnet; the reply goes to the query's source address and port.
+//     subnet broadcast address (none with mask 255.255.255.255). A query to a controller's
+//     address is answered by it, a broadcast by every controller of that subnet; the reply goes to
+//     the query's source address and port.
 //   DevicePeers gateway [--listen 127.0.0.1:80] --network NAME,IP,MASK[,UNUSED] --node NETWORK,ADDRESS,MODEL,VERSION,NAME,MAC,MASK,AUTOIP,PORT ...
 //     a controller that is an EtherNet/IP gateway: serves /Systems.xml, the Networks file, the EIP
 //     networks file and one Nodes file per network, built from the networks and nodes given.
@@ -119,7 +120,8 @@ namespace DevicePeers
                 Controller unit = c;
                 threads.Add(Listen(c.Socket, () => new[] { unit }));
             }
-            foreach (IGrouping<IPAddress, Controller> subnet in controllers.GroupBy(c => c.Broadcast))
+            // A controller alone on its link (mask 255.255.255.255, behind a USB link) has no broadcast address of its own.
+            foreach (IGrouping<IPAddress, Controller> subnet in controllers.GroupBy(c => c.Broadcast).Where(g => !controllers.Any(c => c.Address.Equals(g.Key))))
             {
                 Controller[] units = subnet.ToArray();
                 UdpClient socket = new UdpClient(new IPEndPoint(subnet.Key, port));

@@ -10,7 +10,8 @@
 // rasapi32 stand-in dials. A dial ("ATD...") is answered "CONNECT" and then "IP <pc> <address>":
 // the PC side and device side addresses of the link (loopback addresses by default, which need
 // no set-up here). One line at a time; the line ends when either side closes it. It prints
-// "ready" once plugged in; Ctrl+C (SIGINT) or "quit" on its input unplugs it and ends it.
+// "ready" once plugged in; Ctrl+C (SIGINT) or "quit" on its input unplugs it (its line marked
+// absent, DeviceStatus 2 = disabled) and ends it.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -20,7 +20,7 @@ namespace Ppp.Tests
             {
                 lab.Plug();
                 IUsbDevice device = PppDeviceManager.GetDevice(PppLab.HardwareKey);
-                IPppAgent agent = PppUsbAgent.CreateInstance("PLC", device, new PppSettings());
+                IPppAgent agent = PppUsbAgent.CreateInstance("Controller", device, new PppSettings());
                 agent.Start();
                 try
                 {

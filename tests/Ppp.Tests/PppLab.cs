@@ -19,7 +19,7 @@ namespace Ppp.Tests
         public static readonly string Bin = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(PppLab).Assembly.Location), "../../../bin"));
         public const string DeviceName = "OMRON USB DirectLine #2";
         public const string HardwareKey = @"SYSTEM\CurrentControlSet\Enum\USB\VID_0590&PID_0088\1";
-        public const string AgentName = "PLC " + HardwareKey;
+        public const string AgentName = "Controller " + HardwareKey;
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "ppp-tests-" + Guid.NewGuid().ToString("N"));
         private Process device;
         private readonly StringWriter deviceOutput = new StringWriter();
@@ -137,10 +137,23 @@ namespace Ppp.Tests
                 catch (Exception)
                 {
                 }
-                Thread.Sleep(200);
+                Thread.Sleep(500);
             }
             while (DateTime.Now < end);
             return false;
+        }
+
+        /// <summary>
+        /// Runs the calls to the service on a thread of their own and gives up waiting for them after
+        /// the time given: under Mono an open of a net.tcp channel now and then never returns.
+        /// </summary>
+        public static void Bounded(int milliseconds, Action calls)
+        {
+            var task = System.Threading.Tasks.Task.Run(calls);
+            if (!task.Wait(milliseconds))
+            {
+                throw new TimeoutException("the calls to the service did not return");
+            }
         }
 
         public void Dispose()

@@ -19,7 +19,12 @@ namespace Ppp.Tests
         {
             Lab.Plug();
             Lab.StartService();
-            Assert.True(PppLab.Within(30000, () => new PppService().GetAgents("PLC", false).Length == 1), "the agent did not connect");
+            Assert.True(PppLab.Within(60000, () =>
+            {
+                bool connected = false;
+                PppLab.Bounded(10000, () => connected = new PppService().GetAgents("Controller", false).Length == 1);
+                return connected;
+            }), "the agent did not connect");
         }
 
         public void Dispose()
@@ -36,15 +41,20 @@ namespace Ppp.Tests
         [Fact]
         public void AgentIsListedConnectedDisconnectedAndConnectedAgainWithItsStatusChanges()
         {
+            PppLab.Bounded(90000, () => ListedConnectedDisconnectedAndConnectedAgain());
+        }
+
+        private static void ListedConnectedDisconnectedAndConnectedAgain()
+        {
             var changes = new List<PppAgentStatus>();
             EventHandler<PppEventArgs> handler = (sender, e) => { lock (changes) changes.Add(e.Status); };
             PppNotification.StatusChange += handler;
             try
             {
                 PppNotification.Subscribe();
-                PppAgent agent = new PppService().GetAgents("PLC", true).Single();
+                PppAgent agent = new PppService().GetAgents("Controller", true).Single();
                 Assert.Equal(PppLab.HardwareKey, agent.HardwareKey);
-                Assert.Equal("PLC " + PppLab.DeviceName, agent.Name);
+                Assert.Equal("Controller " + PppLab.DeviceName, agent.Name);
                 Assert.Equal(PppAgentStatus.Connected, agent.Status);
                 Assert.Equal(IPAddress.Parse("127.0.77.1"), agent.GuestIPAddress);
                 Assert.Equal(IPAddress.Parse("127.0.77.2"), agent.HostIPAddress);
@@ -72,9 +82,30 @@ namespace Ppp.Tests
         }
 
         [Fact]
+        public void ConnectIsRefusedUnlessIdle()
+        {
+            PppLab.Bounded(30000, () => ConnectRefused());
+        }
+
+        private static void ConnectRefused()
+        {
+            PppAgent agent = new PppService().GetAgents("Controller", true).Single();
+            Assert.Equal(PppAgentStatus.Connected, agent.Status);
+            PppException refused = Assert.Throws<PppException>(() => agent.Connect());
+            Assert.Equal(0x201u, refused.ErrorInfo.DetailCode);
+            agent.Refresh();
+            Assert.Equal(PppAgentStatus.Connected, agent.Status);
+        }
+
+        [Fact]
         public void UnknownAgentIsRefused()
         {
-            Assert.Throws<ArgumentException>(() => new PppAgent("PLC nothing"));
+            PppLab.Bounded(30000, () => UnknownRefused());
+        }
+
+        private static void UnknownRefused()
+        {
+            Assert.Throws<ArgumentException>(() => new PppAgent("Controller nothing"));
             Assert.Throws<ArgumentException>(() => new PppService().GetAgents("nothing", true));
             Assert.Null(new PppService().GetError());
         }

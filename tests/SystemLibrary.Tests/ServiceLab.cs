@@ -33,6 +33,7 @@ namespace SystemLibrary.Tests
                 { "ALRANOR_LOCK_DIR", Folder },
                 { "OMRON_DEVICE_LIST", Path.Combine(Folder, "devices.list") },
                 { "OMRON_COMPORT_DIR", Path.Combine(Folder, "ports") },
+                { "DIRECTLINE_DIR", Path.Combine(Folder, "directline") },
             };
             try
             {
@@ -172,6 +173,26 @@ namespace SystemLibrary.Tests
         {
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "values.xml"), "<values>" + values + "</values>");
+        }
+    }
+
+    /// <summary>
+    /// The PPP service with a USB DirectLine device whose link is 127.0.77.1 (PC) to 127.0.77.2,
+    /// where a controller (NJ501-1300 "USBGW") answers FINS "network who" on UDP 2224 and serves
+    /// its gateway files on port 80.
+    /// </summary>
+    public sealed class UsbLab : ServiceLab
+    {
+        public UsbLab() : base("usb") { }
+
+        protected override void Setup()
+        {
+            Device(Ns, "DirectLineDevice.exe", "--name \"OMRON USB DirectLine #2\"");
+            Device(Ns, "DevicePeers.exe", "fins --port 2224 127.0.77.2/255.255.255.255,NJ501-1300,1.10,USBGW");
+            Device(Ns, "DevicePeers.exe", "gateway --listen 127.0.77.2:80 --network Port1,192.168.250.1,255.255.255.0"
+                + " --node Port1,192.168.250.10,NX1P2-9024DT,1.13,Ctrl1,00:00:0A:12:34:56,255.255.255.0,169.254.10.10,9600");
+            Service("OMRON_UC_Manager", "Omron.Alranor.Ppp.PppManagementService.exe", null);
+            WaitFor("networks Usb.All", "network ");
         }
     }
 }
