@@ -46,11 +46,12 @@ namespace Omron.Alranor.Modules.Serial
         /// </summary>
         ~SerialAgent()
         {
-            // Not at the process's exit: the Close call to the service cannot complete then (under
-            // Mono no thread is left to run its callback), and the exit would wait for it ~40 s.
+            // Close waits for the service's answer, which can no longer come once the process
+            // exits (the exit then waits ~40 s for this thread): it runs on the thread pool, and
+            // not at all at the exit.
             if (!Environment.HasShutdownStarted)
             {
-                Dispose();
+                System.Threading.ThreadPool.QueueUserWorkItem(state => Dispose());
             }
         }
 

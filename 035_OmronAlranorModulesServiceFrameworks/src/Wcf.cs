@@ -213,13 +213,17 @@ namespace Omron.Alranor.Modules.ServiceFrameworks
                 }
                 sChannel = null;
                 TSetting setting = new TSetting();
-                if (sFactory == null || sFactory.State != CommunicationState.Opened && sFactory.State != CommunicationState.Created)
+                // A factory of its own for each attempt: aborting a channel aborts its factory.
+                TChannel created = WcfSetting.Open(() =>
                 {
+                    if (sFactory != null)
+                    {
+                        sFactory.Abort();
+                    }
                     sFactory = new ChannelFactory<TChannel>(setting.GetBinding(),
                         new EndpointAddress(setting.GetAddress(((IWcfSetting)setting).EndPoint)));
-                }
-                TChannel created = sFactory.CreateChannel();
-                ((ICommunicationObject)created).Open(setting.OpenTimeout);
+                    return sFactory.CreateChannel();
+                }, setting.OpenTimeout);
                 sChannel = created;
                 return created;
             }
