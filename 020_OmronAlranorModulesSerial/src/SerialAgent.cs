@@ -46,12 +46,11 @@ namespace Omron.Alranor.Modules.Serial
         /// </summary>
         ~SerialAgent()
         {
-            // Close waits for the service's answer, which can no longer come once the process
-            // exits (the exit then waits ~40 s for this thread): it runs on the thread pool, and
-            // not at all at the exit.
+            // Not at the process's exit: the Close call to the service cannot complete then (under
+            // Mono no thread is left to run its callback), and the exit would wait for it ~40 s.
             if (!Environment.HasShutdownStarted)
             {
-                System.Threading.ThreadPool.QueueUserWorkItem(state => Dispose());
+                Dispose();
             }
         }
 
