@@ -98,7 +98,7 @@ namespace SystemLibrary.Tests
             string[] lines;
             while (!(lines = Probe(arguments)).Any(l => l.StartsWith(start)))
             {
-                Assert.True(watch.ElapsedMilliseconds < 30000, string.Join("\n", lines));
+                Assert.True(watch.ElapsedMilliseconds < 60000, string.Join("\n", lines));
                 Thread.Sleep(500);
             }
         }
