@@ -3,8 +3,9 @@
 # machine's interfaces (run as root):
 #   autoip-netns.sh start [PEER_ADDRESS]  makes the namespace "autoip" with the adapter aip0, whose
 #        veth peer aip0p sits in the namespace "autoip-peer" (holding PEER_ADDRESS/16 when given,
-#        e.g. 169.254.10.20, the conflict case), marks aip0 as the active AutoIP adapter, and starts
-#        the service inside "autoip" under mono-service
+#        e.g. 169.254.10.20, the conflict case: it is saved as aip0's LastIPAddress, so the agent
+#        probes it first, hears the peer and takes another), marks aip0 as the active AutoIP
+#        adapter, and starts the service inside "autoip" under mono-service
 #   autoip-netns.sh stop                  stops the service and deletes both namespaces
 # Clients (AutoIpConsole, programs using the client library) run in the same namespace, with the
 # same MONO_REGISTRY_PATH: ip netns exec autoip mono bin/Program.exe
@@ -36,7 +37,7 @@ start)
   ip -n autoip link set aip0 up
   # Linux does no link-local autoconfiguration of its own, so the service does not stand back.
   values "$services/tcpip/parameters" "IPAutoconfigurationEnabled int 0"
-  values "$services/omron_edc_manager/parameters/interfaces/aip0" "Id string aip0" "Active int 1" "LastIPAddress string 0.0.0.0"
+  values "$services/omron_edc_manager/parameters/interfaces/aip0" "Id string aip0" "Active int 1" "LastIPAddress string ${2:-0.0.0.0}"
   ip netns exec autoip mono-service -l:"$lock" -d:"$bin" "$bin/Omron.Alranor.AutoIP.AutoIpWinService.exe"
   echo "AutoIP service started in the namespace autoip (MONO_REGISTRY_PATH=$MONO_REGISTRY_PATH)"
   ;;
@@ -50,6 +51,6 @@ stop)
   ip netns del autoip-peer 2>/dev/null || true
   ;;
 *)
-  sed -n '2,13p' "$0"; exit 2
+  sed -n '2,14p' "$0"; exit 2
   ;;
 esac

@@ -459,7 +459,7 @@ namespace Omron.Alranor.Modules.Serial
             if (agent == null)
             {
                 // 不正パラメータエラー
-                throw new FaultException<ErrorInformation>(new ErrorInformation(0, 4098, Resources.IDS_E_WcfHost_Argument));
+                throw new FaultException<ErrorInformation>(new ErrorInformation(0, 4098, String.Format(Resources.IDS_E_WcfHost_Argument, agentName)));
             }
             return agent;
         }

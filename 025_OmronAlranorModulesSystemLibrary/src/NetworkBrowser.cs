@@ -74,8 +74,8 @@ namespace Omron.Alranor.Modules.SystemLibrary
         }
 
         /// <summary>
-        /// The types of every browser; a browser that cannot list its types (its service is not
-        /// running) is traced and left out.
+        /// The types of every browser; a browser that cannot list its types (e.g. its settings file
+        /// cannot be read) is traced and left out.
         /// </summary>
         public string[] GetNetworkTypes()
         {
