@@ -80,9 +80,9 @@ namespace Omron.Alranor.Modules.AutoIP
 
     /// <summary>
     /// The link went down while up: the agent keeps its address until the link has stayed down for
-    /// LinkDownMoratrium ms.
+    /// LinkDownMoratrium ms. Link-up and a lost adapter are handled as in the link-down state.
     /// </summary>
-    public class LinkDownMoratriumMediaSenseState : MediaSenseStateBase
+    class LinkDownMoratriumMediaSenseState : LinkDownMediaSenseState
     {
         private DateTime mSince = DateTime.UtcNow;
 
@@ -99,22 +99,6 @@ namespace Omron.Alranor.Modules.AutoIP
                 PostMessage(new LinkDownMessage(false));
                 Context.MoveNextState(typeof(LinkDownMediaSenseState));
             }
-        }
-
-        public override void OnLinkUp()
-        {
-            base.OnLinkUp();
-            TraceLinkUp();
-            PostMessage(new LinkUpMessage());
-            Context.MoveNextState(typeof(LinkUpMediaSenseState));
-        }
-
-        public override void OnDisabled()
-        {
-            base.OnDisabled();
-            TraceAdapterDisabled();
-            PostMessage(new AdapterDisabledMessage());
-            Context.MoveNextState(typeof(DisabledMediaSenseState));
         }
     }
 }

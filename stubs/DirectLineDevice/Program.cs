@@ -76,26 +76,14 @@ namespace DirectLineDevice
             driver = @"{4d36e96d-e325-11ce-bfc1-08002be10318}\" + port.Replace("COM", "").PadLeft(4, '0');
         }
 
-        string EnumKey
-        {
-            get { return @"SYSTEM\CurrentControlSet\Enum\" + id; }
-        }
-
         public void Plug()
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(EnumKey + @"\Device Parameters"))
-            {
-                key.SetValue("PortName", port);
-                key.SetValue("Product", product);
-                key.SetValue("DeviceInfo", info);
-                key.SetValue("DeviceStatus", 1);   // the driver's "enabled" (DeviceState.Enabled)
-            }
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Class\" + driver))
             {
                 key.SetValue("AttachedTo", port);
                 key.SetValue("UserInit", "");
             }
-            DeviceList.Set(id, "MODEM|" + id + "|OMRON USB DirectLine|" + name + "|" + driver + "|OMRON|usbser|present");
+            DeviceList.Plug("MODEM|" + id + "|OMRON USB DirectLine|" + name + "|" + driver + "|OMRON|usbser", "PortName", port, "Product", product, "DeviceInfo", info);
 
             Directory.CreateDirectory(Path.GetDirectoryName(socketPath));
             File.Delete(socketPath);
@@ -110,11 +98,7 @@ namespace DirectLineDevice
             listener.Close();
             File.Delete(socketPath);
             // Unplugged: still installed, absent, and its driver reports it disabled.
-            DeviceList.Set(id, "MODEM|" + id + "|OMRON USB DirectLine|" + name + "|" + driver + "|OMRON|usbser|absent");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(EnumKey + @"\Device Parameters"))
-            {
-                key.SetValue("DeviceStatus", 2);
-            }
+            DeviceList.Unplug(id);
         }
 
         void Serve()
@@ -170,40 +154,6 @@ namespace DirectLineDevice
         {
             byte[] bytes = Encoding.ASCII.GetBytes(text);
             stream.Write(bytes, 0, bytes.Length);
-        }
-    }
-
-    /// <summary>
-    /// The device's line in the SetupAPI stand-in's device list ($OMRON_DEVICE_LIST, default
-    /// /tmp/omron-devices.list): class|instance id|description|friendly name|driver|mfg|service|present.
-    /// </summary>
-    static class DeviceList
-    {
-        static string File
-        {
-            get
-            {
-                string file = Environment.GetEnvironmentVariable("OMRON_DEVICE_LIST");
-                return string.IsNullOrEmpty(file) ? "/tmp/omron-devices.list" : file;
-            }
-        }
-
-        public static void Set(string id, string line)
-        {
-            var lines = new List<string>();
-            if (System.IO.File.Exists(File))
-            {
-                foreach (string l in System.IO.File.ReadAllLines(File))
-                {
-                    string[] fields = l.Split('|');
-                    if (fields.Length < 2 || !string.Equals(fields[1], id, StringComparison.OrdinalIgnoreCase))
-                    {
-                        lines.Add(l);
-                    }
-                }
-            }
-            lines.Add(line);
-            System.IO.File.WriteAllLines(File, lines.ToArray());
         }
     }
 }

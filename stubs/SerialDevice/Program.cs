@@ -47,11 +47,6 @@ namespace SerialDevice
             return 2;
         }
 
-        static string DeviceList
-        {
-            get { return Environment.GetEnvironmentVariable("OMRON_DEVICE_LIST") ?? "/tmp/omron-devices.list"; }
-        }
-
         static string PortDir
         {
             get { return Environment.GetEnvironmentVariable("OMRON_COMPORT_DIR") ?? "/tmp/omron-comports"; }
@@ -65,17 +60,9 @@ namespace SerialDevice
         static int Plug(string port, string product, string serialNumber)
         {
             string id = InstanceId(port);
-            SetLine(id, string.Join("|", "Ports", id, "OMRON USB AbstractControl", "OMRON USB AbstractControl (" + port + ")",
-                "{4d36e978-e325-11ce-bfc1-08002be10318}\\" + port, "OMRON", "usbser", "present"));
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Enum\" + id + @"\Device Parameters"))
-            {
-                key.SetValue("PortName", port);
-                key.SetValue("DeviceStatus", 1);
-                key.SetValue("Product", product);
-                key.SetValue("SerialNumber", serialNumber);
-                key.SetValue("LotNumber", "000000");
-                key.SetValue("DeviceInfo", "Full");
-            }
+            DeviceList.Plug(string.Join("|", "Ports", id, "OMRON USB AbstractControl", "OMRON USB AbstractControl (" + port + ")",
+                "{4d36e978-e325-11ce-bfc1-08002be10318}\\" + port, "OMRON", "usbser"),
+                "PortName", port, "Product", product, "SerialNumber", serialNumber, "LotNumber", "000000", "DeviceInfo", "Full");
             Console.WriteLine("plugged " + id);
             return 0;
         }
@@ -83,29 +70,12 @@ namespace SerialDevice
         static int Unplug(string port)
         {
             string id = InstanceId(port);
-            string line = File.Exists(DeviceList) ? File.ReadAllLines(DeviceList).FirstOrDefault(l => l.Split('|').ElementAtOrDefault(1) == id) : null;
-            if (line == null)
+            if (!DeviceList.Unplug(id))
             {
                 throw new ArgumentException(port + " is not plugged in.");
             }
-            SetLine(id, line.Substring(0, line.LastIndexOf('|') + 1) + "absent");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Enum\" + id + @"\Device Parameters"))
-            {
-                key.SetValue("DeviceStatus", 2);
-            }
             Console.WriteLine("unplugged " + id);
             return 0;
-        }
-
-        /// <summary>
-        /// Replaces the device's line in the list, or adds it.
-        /// </summary>
-        static void SetLine(string id, string line)
-        {
-            List<string> lines = File.Exists(DeviceList) ? File.ReadAllLines(DeviceList).ToList() : new List<string>();
-            int index = lines.FindIndex(l => l.Split('|').ElementAtOrDefault(1) == id);
-            if (index < 0) lines.Add(line); else lines[index] = line;
-            File.WriteAllLines(DeviceList, lines);
         }
 
         static int Serve(string port)
@@ -132,7 +102,7 @@ namespace SerialDevice
             }
             Console.WriteLine("ready " + link + " -> " + slave);
             var device = new Device();
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + InstanceId(port) + @"\Device Parameters"))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(DeviceList.ParametersKey(InstanceId(port))))
             {
                 if (key != null)
                 {

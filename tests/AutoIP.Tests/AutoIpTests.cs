@@ -150,8 +150,8 @@ public class AutoIpTests : IClassFixture<AutoIpLab>
     [Fact]
     public void ConsoleStartsUnderXvfb()
     {
-        string[] lines = mLab.Run("sh", "-c \"ip netns exec " + mLab.Ns + " xvfb-run -a timeout 6 mono " + Path.Combine(AutoIpLab.Bin, "AutoIpConsole.exe")
-            + " /noenabler /nolink 2>&1; echo rc=$?\"", 60000);
+        string[] lines = mLab.Shell("ip netns exec " + mLab.Ns + " xvfb-run -a timeout 6 mono " + Path.Combine(AutoIpLab.Bin, "AutoIpConsole.exe")
+            + " /noenabler /nolink 2>&1; echo rc=$?", 60000);
         Assert.Equal("rc=124", lines.Last());
         Assert.DoesNotContain(lines, l => l.Contains("Exception"));
     }

@@ -7,6 +7,20 @@ using Xunit;
 
 namespace Messaging.Tests
 {
+    /// <summary>The running Serial service with its device stand-in on COM9 (tests/Lab/).</summary>
+    public sealed class SerialLab : SerialServiceLab
+    {
+        public SerialLab()
+        {
+            Setup(() =>
+            {
+                Plug("COM9");
+                Serve("COM9");
+                StartService();
+            });
+        }
+    }
+
     /// <summary>NXR requests through the running Serial service to the device stand-in.</summary>
     public class NxrServiceTests : IClassFixture<SerialLab>
     {
@@ -42,7 +56,7 @@ namespace Messaging.Tests
             IConnection nxr = new NxrConnection("nxr://0/;protocol=toolbus");
             nxr.Timeout = 300;
             nxr.Connect();
-            string silent = Path.Combine(lab.PortFolder, "COM9.silent");
+            string silent = lab.SilentFile("COM9");
             File.WriteAllText(silent, "");
             try
             {

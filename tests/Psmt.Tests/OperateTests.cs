@@ -24,7 +24,7 @@ namespace Psmt.Tests
             Tool.RegisterUnit(1, "127.0.0.3");
             ProjectDataService.GroupDeviceTreeIndex = 0;
             Assert.True(ProjectDataService.CheckInputLoggingCycle(0));
-            _project = Path.Combine(Tool.TempFolder(), "line.psm");
+            _project = Path.Combine(ServiceLab.TempFolder(), "line.psm");
             Assert.True(FileControlService.SaveOfProjectFile(_project));
         }
 

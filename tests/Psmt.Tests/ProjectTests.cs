@@ -24,7 +24,7 @@ namespace Psmt.Tests
         [Fact]
         public void SavedProjectLoadsBackBehindItsPassword()
         {
-            string file = Path.Combine(Tool.TempFolder(), "plant.psm");
+            string file = Path.Combine(ServiceLab.TempFolder(), "plant.psm");
             ProjectDataService.AddDevice();
             Assert.True(ProjectDataService.CheckInputPassword("abc123"));
             Assert.True(FileControlService.SaveOfProjectFile(file));
@@ -46,7 +46,7 @@ namespace Psmt.Tests
         [Fact]
         public void ProjectWithoutPasswordLoadsAndOtherFilesAreRefused()
         {
-            string folder = Tool.TempFolder();
+            string folder = ServiceLab.TempFolder();
             string file = Path.Combine(folder, "open.psm");
             Assert.True(FileControlService.SaveOfProjectFile(file));
             string password;

@@ -12,12 +12,11 @@ namespace Psmt.Tests
     /// <summary>Runs bin/PowerSupplyStandIn.exe with the given units (each "ip=127.0.0.x,...").</summary>
     sealed class StandIn : IDisposable
     {
-        public static readonly string Bin = Path.GetFullPath(Path.Combine(typeof(StandIn).Assembly.Location, "../../../../bin"));
         Process _process;
 
         public StandIn(params string[] units)
         {
-            string arguments = "\"" + Path.Combine(Bin, "PowerSupplyStandIn.exe") + "\"";
+            string arguments = "\"" + Path.Combine(ServiceLab.Bin, "PowerSupplyStandIn.exe") + "\"";
             foreach (string unit in units)
                 arguments += " --unit " + unit;
             _process = Process.Start(new ProcessStartInfo("mono", arguments)
@@ -83,13 +82,6 @@ namespace Psmt.Tests
                 defaultGateway = "",
                 connectType = ConnectType.FixedIPAddress,
             });
-        }
-
-        public static string TempFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "psmt-tests-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            return folder;
         }
     }
 }

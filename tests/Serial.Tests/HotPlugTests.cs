@@ -18,15 +18,15 @@ namespace Serial.Tests
         [Fact]
         public void APluggedDeviceGetsAnAgentThatTheSingletonGroupRejectsAndUnpluggingDisconnectsIt()
         {
-            using (var lab = new SerialLab())
+            using (var lab = new SerialServiceLab())
             {
                 lab.Plug("COM5");
                 // The plug-ins are found beside the entry assembly: the service exe, in a domain of its own.
-                AppDomain domain = AppDomain.CreateDomain("service", null, new AppDomainSetup { ApplicationBase = SerialLab.Bin });
+                AppDomain domain = AppDomain.CreateDomain("service", null, new AppDomainSetup { ApplicationBase = SerialServiceLab.Bin });
                 try
                 {
                     var service = (InProcessService)domain.CreateInstanceFromAndUnwrap(typeof(InProcessService).Assembly.Location, typeof(InProcessService).FullName);
-                    service.Start(Path.Combine(SerialLab.Bin, SerialLab.ServiceExe));
+                    service.Start(Path.Combine(SerialServiceLab.Bin, SerialServiceLab.ServiceExe));
                     Assert.Equal(SerialAgentStatus.Idle, service.WaitFor("COM5", SerialAgentStatus.Idle));
 
                     lab.Plug("COM6");
@@ -93,7 +93,7 @@ namespace Serial.Tests
             DateTime end = DateTime.Now.AddSeconds(10);
             while (true)
             {
-                ISerialAgent agent = AgentList.Find("Coupler", SerialLab.HardwareKey(port));
+                ISerialAgent agent = AgentList.Find("Coupler", SerialServiceLab.HardwareKey(port));
                 SerialAgentStatus current = agent == null ? SerialAgentStatus.UnKnown : agent.Status;
                 if (current == status || DateTime.Now > end)
                 {

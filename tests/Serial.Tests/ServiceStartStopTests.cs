@@ -12,11 +12,11 @@ namespace Serial.Tests
         [Fact]
         public void StoppingTheServiceEndsItAndItsClientsAreToldItDoesNotRun()
         {
-            using (var lab = new SerialLab())
+            using (var lab = new SerialServiceLab())
             {
                 lab.Plug("COM7");
                 lab.StartService();
-                SerialLab.Within(10000, () => new SerialService().GetAgents("Coupler", true).Length == 1);
+                Assert.True(SerialServiceLab.Within(10000, () => new SerialService().GetAgents("Coupler", true).Length == 1), "no agent");
                 Assert.True(lab.StopService(), "the service did not end");
                 Assert.False(File.Exists(lab.LockFile));
                 var error = Assert.Throws<SerialException>(() => new SerialService().GetError());
@@ -27,7 +27,7 @@ namespace Serial.Tests
         [Fact]
         public void AnErrorOnStartIsKeptAndReturnedByGetError()
         {
-            using (var lab = new SerialLab())
+            using (var lab = new SerialServiceLab())
             {
                 // Run from a folder without SerialService/: the settings are missing.
                 string empty = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

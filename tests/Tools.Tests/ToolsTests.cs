@@ -24,7 +24,7 @@ namespace Tools.Tests
         [Fact]
         public void CreateWritesAnEncryptedLicenceFile()
         {
-            string file = Path.Combine(ProgramRun.TempFolder(), "licence.dat");
+            string file = Path.Combine(ServiceLab.TempFolder(), "licence.dat");
             string output;
             int code = ProgramRun.Run("LicenseHelper.exe", "/method:create /key:K1 /name:Name /value:V /license:L /out:" + file, null, out output);
             Assert.Equal(0, code);
@@ -79,7 +79,7 @@ namespace Tools.Tests
         [Fact]
         public void RemovesTheFoundAssembliesFromTheGac()
         {
-            string folder = ProgramRun.TempFolder();
+            string folder = ServiceLab.TempFolder();
             string installed = InstallProbe(folder);
             WriteProfile(folder, Path.Combine(folder, "gacroot"));
             string output;
@@ -93,7 +93,7 @@ namespace Tools.Tests
         [Fact]
         public void AFileThatStaysIsAFailure()
         {
-            string folder = ProgramRun.TempFolder();
+            string folder = ServiceLab.TempFolder();
             string installed = InstallProbe(folder);
             string loose = Path.Combine(folder, "loose", "a", "b", "c");
             Directory.CreateDirectory(loose);
@@ -107,7 +107,7 @@ namespace Tools.Tests
         [Fact]
         public void NothingFoundIsASuccess()
         {
-            string folder = ProgramRun.TempFolder();
+            string folder = ServiceLab.TempFolder();
             WriteProfile(folder, folder);
             string output;
             Assert.Equal(0, ProgramRun.Run("GacRemove.exe", "", folder, out output));
