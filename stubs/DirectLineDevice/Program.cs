@@ -10,8 +10,9 @@
 // rasapi32 stand-in dials. A dial ("ATD...") is answered "CONNECT" and then "IP <pc> <address>":
 // the PC side and device side addresses of the link (loopback addresses by default, which need
 // no set-up here). One line at a time; the line ends when either side closes it. It prints
-// "ready" once plugged in; Ctrl+C (SIGINT) or "quit" on its input unplugs it (its line marked
-// absent, DeviceStatus 2 = disabled) and ends it.
+// "ready" once plugged in; "hangup" on its input ends the call and leaves it plugged in; "quit" on
+// its input, SIGINT (Ctrl+C) or SIGTERM ends the call, unplugs it (its line marked absent,
+// DeviceStatus 2 = disabled, its modem line removed) and ends it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,8 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Microsoft.Win32;
+using Mono.Unix;
+using Mono.Unix.Native;
 
 namespace DirectLineDevice
 {
@@ -43,11 +46,20 @@ namespace DirectLineDevice
             var device = new Device(options);
             device.Plug();
             var done = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
+            // Signals are caught by Mono.Posix: Mono's CancelKeyPress is not raised without a
+            // terminal (a background job started with </dev/null).
+            new Thread(() =>
+            {
+                UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) });
+                done.Set();
+            }) { IsBackground = true }.Start();
             new Thread(() =>
             {
                 string line;
-                while ((line = Console.ReadLine()) != null && line.Trim() != "quit") { }
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+                {
+                    if (line.Trim() == "hangup") device.HangUp();
+                }
                 if (line != null) done.Set();
             }) { IsBackground = true }.Start();
             Console.WriteLine("ready");
@@ -60,7 +72,7 @@ namespace DirectLineDevice
     class Device
     {
         readonly string name, id, port, product, info, address, pc, socketPath, driver;
-        Socket listener;
+        Socket listener, call;
 
         public Device(Dictionary<string, string> options)
         {
@@ -105,8 +117,20 @@ namespace DirectLineDevice
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
+        /// <summary>
+        /// Ends the call in progress, if any, as the device's side of the line.
+        /// </summary>
+        public void HangUp()
+        {
+            lock (this)
+            {
+                if (call != null) call.Shutdown(SocketShutdown.Both);
+            }
+        }
+
         public void Unplug()
         {
+            HangUp();
             listener.Close();
             File.Delete(socketPath);
             // Unplugged: still installed, absent, and its driver reports it disabled.
@@ -125,6 +149,7 @@ namespace DirectLineDevice
                 try
                 {
                     line = listener.Accept();
+                    lock (this) call = line;
                 }
                 catch (Exception)
                 {
@@ -150,6 +175,10 @@ namespace DirectLineDevice
                     catch (IOException)
                     {
                         Console.WriteLine("hung up");
+                    }
+                    finally
+                    {
+                        lock (this) call = null;
                     }
                 }
             }

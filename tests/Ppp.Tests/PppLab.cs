@@ -86,6 +86,25 @@ namespace Ppp.Tests
             device = null;
         }
 
+        /// <summary>
+        /// Makes the device stand-in end the call and stay plugged in ("hangup" on its input).
+        /// </summary>
+        public void HangUp()
+        {
+            device.StandardInput.WriteLine("hangup");
+        }
+
+        /// <summary>
+        /// Ends the device stand-in's process at once (SIGKILL): the device is gone without being
+        /// unplugged (still listed present and enabled).
+        /// </summary>
+        public void KillDevice()
+        {
+            device.Kill();
+            device.WaitForExit();
+            device = null;
+        }
+
         public void StartService()
         {
             var start = new ProcessStartInfo("mono-service", string.Format("-l:{0} -d:{1} {2}", LockFile, Bin, Path.Combine(Bin, "Omron.Alranor.Ppp.PppManagementService.exe"))) { UseShellExecute = false };

@@ -25,7 +25,15 @@
  *
  * SetupDiGetClassDevs: the devices of the class (all classes with DIGCF_ALLCLASSES), only the
  * present ones with DIGCF_PRESENT. A class GUID is derived from the class name. DevInst is a hash
- * of the instance id, which the cfgmgr32 stand-in maps back. Strings come back in UTF-16LE. */
+ * of the instance id, which the cfgmgr32 stand-in maps back. Strings come back in UTF-16LE.
+ *
+ * Enable/Disable also stand for the device's driver as the services see it: the driver writes
+ * DeviceStatus (1 enabled, 2 disabled) under the device's Device Parameters and sets its named
+ * event Global\OCUsbSerial_DeviceEnable or ...Disable. Mono keeps registry writes and named events
+ * per process (and the registry's cache per application domain), so both are done through the
+ * Mono runtime that hosts this library, in the caller's domain. */
+#include <dlfcn.h>
+#include <pthread.h>
 #include "devicelist.h"
 
 #define DIGCF_PRESENT 0x2
@@ -45,6 +53,7 @@ typedef struct {
 typedef struct {
     int count;
     stub_device *devices;
+    int state;   /* StateChange of the last SetupDiSetClassInstallParams: DICS_ENABLE 1, DICS_DISABLE 2 */
 } devinfo_set;
 
 static GUID class_guid(const char *name)
@@ -141,16 +150,69 @@ int SetupDiGetDeviceRegistryProperty(void *handle, SP_DEVINFO_DATA *data, uint32
     return 1;
 }
 
+/* The driver's report of a state change (see the top), on a thread of its own attached to Mono. */
+typedef struct { char key[340]; int state; void *domain; } driver_report;
+
+static void *driver_report_thread(void *arg)
+{
+    driver_report *r = arg;
+    void *(*attach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_attach");
+    void (*detach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_detach");
+    void *(*corlib)(void) = dlsym(RTLD_DEFAULT, "mono_get_corlib");
+    void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
+    void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
+    void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
+    void *(*new_string)(void *, const char *) = dlsym(RTLD_DEFAULT, "mono_string_new");
+    void *(*box)(void *, void *, void *) = dlsym(RTLD_DEFAULT, "mono_value_box");
+    void *(*int32_class)(void) = dlsym(RTLD_DEFAULT, "mono_get_int32_class");
+    if (!r->domain || !attach || !corlib || !class_from_name || !method_from_name || !invoke || !new_string || !box || !int32_class)
+        return NULL;
+    void *domain = r->domain, *thread = attach(domain), *exc = NULL;
+    void *registry = class_from_name(corlib(), "Microsoft.Win32", "Registry");
+    void *set_value = registry ? method_from_name(registry, "SetValue", 3) : NULL;
+    void *event_class = class_from_name(corlib(), "System.Threading", "EventWaitHandle");
+    void *open = event_class ? method_from_name(event_class, "OpenExisting", 1) : NULL;
+    void *set = event_class ? method_from_name(event_class, "Set", 0) : NULL;
+    void *wait_handle = class_from_name(corlib(), "System.Threading", "WaitHandle");
+    void *close = wait_handle ? method_from_name(wait_handle, "Close", 0) : NULL;
+    if (set_value) {
+        void *args[3] = { new_string(domain, r->key), new_string(domain, "DeviceStatus"), box(domain, int32_class(), &r->state) };
+        invoke(set_value, NULL, args, &exc);
+    }
+    if (open && set && close) {
+        void *name[1] = { new_string(domain, r->state == 2 ? "Global\\OCUsbSerial_DeviceDisable" : "Global\\OCUsbSerial_DeviceEnable") };
+        exc = NULL;
+        void *event = invoke(open, NULL, name, &exc);   /* no one waiting: not opened, nothing to set */
+        if (event && !exc) {
+            invoke(set, event, NULL, &exc);
+            invoke(close, event, NULL, &exc);
+        }
+    }
+    if (detach && thread) detach(thread);
+    return NULL;
+}
+
 /* Enable/Disable (DIF_PROPERTYCHANGE with SP_PROPCHANGE_PARAMS {8, 0x12, state, scope, profile}):
- * the parameters are checked; the device's state itself lives in the registry the code reads. */
+ * the parameters are checked and the state kept for the class installer, which reports it as the
+ * driver does. */
 int SetupDiSetClassInstallParams(void *handle, SP_DEVINFO_DATA *data, int32_t *params, int size)
 {
-    return find(handle, data) && params && size >= 20 && params[0] == 8 && params[1] == DIF_PROPERTYCHANGE;
+    if (!find(handle, data) || !params || size < 20 || params[0] != 8 || params[1] != DIF_PROPERTYCHANGE) return 0;
+    ((devinfo_set *)handle)->state = params[2];
+    return 1;
 }
 
 int SetupDiCallClassInstaller(uint32_t function, void *handle, SP_DEVINFO_DATA *data)
 {
-    return function == DIF_PROPERTYCHANGE && find(handle, data) != NULL;
+    stub_device *dev = find(handle, data);
+    int state = handle ? ((devinfo_set *)handle)->state : 0;
+    if (function != DIF_PROPERTYCHANGE || !dev || (state != 1 && state != 2)) return 0;
+    void *(*domain_get)(void) = dlsym(RTLD_DEFAULT, "mono_domain_get");
+    driver_report r = { .state = state, .domain = domain_get ? domain_get() : NULL };
+    pthread_t thread;
+    snprintf(r.key, sizeof r.key, "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Enum\\%s\\Device Parameters", dev->field[F_ID]);
+    if (pthread_create(&thread, NULL, driver_report_thread, &r) == 0) pthread_join(thread, NULL);
+    return 1;
 }
 
 /* Removing a device drops its line from the list. */
