@@ -58,25 +58,6 @@ namespace Ppp.Tests
             device = null;
         }
 
-        /// <summary>
-        /// Makes the device stand-in end the call and stay plugged in ("hangup" on its input).
-        /// </summary>
-        public void HangUp()
-        {
-            device.StandardInput.WriteLine("hangup");
-        }
-
-        /// <summary>
-        /// Ends the device stand-in's process at once (SIGKILL): the device is gone without being
-        /// unplugged (still listed present and enabled).
-        /// </summary>
-        public void KillDevice()
-        {
-            device.Kill();
-            device.WaitForExit();
-            device = null;
-        }
-
         public void StartService()
         {
             StartService("OMRON_UC_Manager", "Omron.Alranor.Ppp.PppManagementService.exe");
