@@ -14,7 +14,6 @@
  * a Mono wait handle, so it is set through the Mono runtime that hosts this library.
  */
 #include <dirent.h>
-#include <dlfcn.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -24,6 +23,7 @@
 #include <sys/stat.h>
 #include <sys/un.h>
 #include <unistd.h>
+#include "../monohost.h"
 
 #define ERROR_BUFFER_TOO_SMALL 603
 #define ERROR_INVALID_HANDLE 6
@@ -101,27 +101,20 @@ static struct conn *ras_find_conn(void *h)
  * thread has been into managed code through the dial callback and may not attach again. */
 static void *ras_set_mono_event_thread(void *handle)
 {
-    void *(*root_domain)(void) = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
-    void *(*attach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_attach");
-    void (*detach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_detach");
-    void *(*corlib)(void) = dlsym(RTLD_DEFAULT, "mono_get_corlib");
-    void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
-    void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
-    void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
-    if (!root_domain || !attach || !corlib || !class_from_name || !method_from_name || !invoke) return NULL;
-    void *thread = attach(root_domain());
-    void *klass = class_from_name(corlib(), "System.Threading", "NativeEventCalls");
-    void *method = klass ? method_from_name(klass, "SetEvent_internal", 1) : NULL;
+    mono_host m;
+    if (!mono_host_load(&m)) return NULL;
+    void *thread = m.attach(m.root_domain());
+    void *klass = m.class_from_name(m.corlib(), "System.Threading", "NativeEventCalls");
+    void *method = klass ? m.method_from_name(klass, "SetEvent_internal", 1) : NULL;
     void *args[1] = { &handle };
-    if (method) invoke(method, NULL, args, NULL);
-    if (detach && thread) detach(thread);
+    if (method) m.invoke(method, NULL, args, NULL);
+    if (thread) m.detach(thread);
     return NULL;
 }
 
 static void ras_set_mono_event(void *handle)
 {
-    pthread_t thread;
-    if (pthread_create(&thread, NULL, ras_set_mono_event_thread, handle) == 0) pthread_join(thread, NULL);
+    mono_host_run(ras_set_mono_event_thread, handle);
 }
 
 /* Reads one line (up to \n) from the device; 0 at end of line or on error. */

@@ -32,9 +32,8 @@
  * event Global\OCUsbSerial_DeviceEnable or ...Disable. Mono keeps registry writes and named events
  * per process (and the registry's cache per application domain), so both are done through the
  * Mono runtime that hosts this library, in the caller's domain. */
-#include <dlfcn.h>
-#include <pthread.h>
 #include "devicelist.h"
+#include "../monohost.h"
 
 #define DIGCF_PRESENT 0x2
 #define DIGCF_ALLCLASSES 0x4
@@ -156,39 +155,30 @@ typedef struct { char key[340]; int state; void *domain; } driver_report;
 static void *driver_report_thread(void *arg)
 {
     driver_report *r = arg;
-    void *(*attach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_attach");
-    void (*detach)(void *) = dlsym(RTLD_DEFAULT, "mono_thread_detach");
-    void *(*corlib)(void) = dlsym(RTLD_DEFAULT, "mono_get_corlib");
-    void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
-    void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
-    void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
-    void *(*new_string)(void *, const char *) = dlsym(RTLD_DEFAULT, "mono_string_new");
-    void *(*box)(void *, void *, void *) = dlsym(RTLD_DEFAULT, "mono_value_box");
-    void *(*int32_class)(void) = dlsym(RTLD_DEFAULT, "mono_get_int32_class");
-    if (!r->domain || !attach || !corlib || !class_from_name || !method_from_name || !invoke || !new_string || !box || !int32_class)
-        return NULL;
-    void *domain = r->domain, *thread = attach(domain), *exc = NULL;
-    void *registry = class_from_name(corlib(), "Microsoft.Win32", "Registry");
-    void *set_value = registry ? method_from_name(registry, "SetValue", 3) : NULL;
-    void *event_class = class_from_name(corlib(), "System.Threading", "EventWaitHandle");
-    void *open = event_class ? method_from_name(event_class, "OpenExisting", 1) : NULL;
-    void *set = event_class ? method_from_name(event_class, "Set", 0) : NULL;
-    void *wait_handle = class_from_name(corlib(), "System.Threading", "WaitHandle");
-    void *close = wait_handle ? method_from_name(wait_handle, "Close", 0) : NULL;
+    mono_host m;
+    if (!r->domain || !mono_host_load(&m)) return NULL;
+    void *domain = r->domain, *thread = m.attach(domain), *exc = NULL;
+    void *registry = m.class_from_name(m.corlib(), "Microsoft.Win32", "Registry");
+    void *set_value = registry ? m.method_from_name(registry, "SetValue", 3) : NULL;
+    void *event_class = m.class_from_name(m.corlib(), "System.Threading", "EventWaitHandle");
+    void *open = event_class ? m.method_from_name(event_class, "OpenExisting", 1) : NULL;
+    void *set = event_class ? m.method_from_name(event_class, "Set", 0) : NULL;
+    void *wait_handle = m.class_from_name(m.corlib(), "System.Threading", "WaitHandle");
+    void *close = wait_handle ? m.method_from_name(wait_handle, "Close", 0) : NULL;
     if (set_value) {
-        void *args[3] = { new_string(domain, r->key), new_string(domain, "DeviceStatus"), box(domain, int32_class(), &r->state) };
-        invoke(set_value, NULL, args, &exc);
+        void *args[3] = { m.new_string(domain, r->key), m.new_string(domain, "DeviceStatus"), m.box(domain, m.int32_class(), &r->state) };
+        m.invoke(set_value, NULL, args, &exc);
     }
     if (open && set && close) {
-        void *name[1] = { new_string(domain, r->state == 2 ? "Global\\OCUsbSerial_DeviceDisable" : "Global\\OCUsbSerial_DeviceEnable") };
+        void *name[1] = { m.new_string(domain, r->state == 2 ? "Global\\OCUsbSerial_DeviceDisable" : "Global\\OCUsbSerial_DeviceEnable") };
         exc = NULL;
-        void *event = invoke(open, NULL, name, &exc);   /* no one waiting: not opened, nothing to set */
+        void *event = m.invoke(open, NULL, name, &exc);   /* no one waiting: not opened, nothing to set */
         if (event && !exc) {
-            invoke(set, event, NULL, &exc);
-            invoke(close, event, NULL, &exc);
+            m.invoke(set, event, NULL, &exc);
+            m.invoke(close, event, NULL, &exc);
         }
     }
-    if (detach && thread) detach(thread);
+    if (thread) m.detach(thread);
     return NULL;
 }
 
@@ -209,9 +199,8 @@ int SetupDiCallClassInstaller(uint32_t function, void *handle, SP_DEVINFO_DATA *
     if (function != DIF_PROPERTYCHANGE || !dev || (state != 1 && state != 2)) return 0;
     void *(*domain_get)(void) = dlsym(RTLD_DEFAULT, "mono_domain_get");
     driver_report r = { .state = state, .domain = domain_get ? domain_get() : NULL };
-    pthread_t thread;
     snprintf(r.key, sizeof r.key, "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Enum\\%s\\Device Parameters", dev->field[F_ID]);
-    if (pthread_create(&thread, NULL, driver_report_thread, &r) == 0) pthread_join(thread, NULL);
+    mono_host_run(driver_report_thread, &r);
     return 1;
 }
 
