@@ -59,15 +59,9 @@ public class SerialServiceLab : ServiceLab
     {
         StartService("OMRON_USC_Manager", ServiceExe, "libcomport.so", folder);
         Assert.True(Ns != null || Within(30000, () => { new TcpClient("127.0.0.1", Port).Close(); return true; }), "the serial service does not answer");
-        // Its endpoint answers while OnStart still runs; the clients see it Running (the
-        // ServiceController stand-in: mono-service catches SIGTERM) once OnStart has returned.
-        Within(30000, () =>
-        {
-            string pid = File.ReadAllText(LockFileOf("OMRON_USC_Manager")).Trim();
-            string status = File.ReadAllText("/proc/" + pid + "/status");
-            string mask = status.Substring(status.IndexOf("SigCgt:") + 7).Trim().Split('\n')[0];
-            return (System.Convert.ToUInt64(mask, 16) & (1UL << 14)) != 0;
-        });
+        // Its endpoint answers while OnStart still runs; the clients see it Running through the
+        // ServiceController stand-in once OnStart has returned.
+        Within(30000, () => new System.ServiceProcess.ServiceController("OMRON_USC_Manager").Status == System.ServiceProcess.ServiceControllerStatus.Running);
     }
 
     public bool StopService()
