@@ -59,9 +59,9 @@ public class SerialServiceLab : ServiceLab
     {
         StartService("OMRON_USC_Manager", ServiceExe, "libcomport.so", folder);
         Assert.True(Ns != null || Within(30000, () => { new TcpClient("127.0.0.1", Port).Close(); return true; }), "the serial service does not answer");
-        // Its endpoint answers while OnStart still runs; the clients see it Running through the
-        // ServiceController stand-in once OnStart has returned.
-        Within(30000, () => new System.ServiceProcess.ServiceController("OMRON_USC_Manager").Status == System.ServiceProcess.ServiceControllerStatus.Running);
+        // Its endpoint answers while OnStart still runs; the clients here see it Running through
+        // the ServiceController stand-in once OnStart has returned.
+        if (Ns == null) Within(30000, () => new System.ServiceProcess.ServiceController("OMRON_USC_Manager").Status == System.ServiceProcess.ServiceControllerStatus.Running);
     }
 
     public bool StopService()
