@@ -39,13 +39,15 @@ static class DeviceList
                 key.SetValue((string)values[i], values[i + 1]);
             }
             key.SetValue("DeviceStatus", 1);
+            // Mono writes the registry out seconds later unless flushed; the list's readers come sooner.
+            key.Flush();
         }
         Set(id, line + "|present");
     }
 
     /// <summary>
-    /// Unplugs the device: its line marked absent and DeviceStatus 2 (disabled), as its driver
-    /// leaves it; false when it is not in the list.
+    /// Unplugs the device: DeviceStatus 2 (disabled), as its driver leaves it, and its line marked
+    /// absent; false when it is not in the list.
     /// </summary>
     public static bool Unplug(string id)
     {
@@ -54,11 +56,12 @@ static class DeviceList
         {
             return false;
         }
-        Set(id, line.Substring(0, line.LastIndexOf('|') + 1) + "absent");
         using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ParametersKey(id)))
         {
             key.SetValue("DeviceStatus", 2);
+            key.Flush();
         }
+        Set(id, line.Substring(0, line.LastIndexOf('|') + 1) + "absent");
         return true;
     }
 

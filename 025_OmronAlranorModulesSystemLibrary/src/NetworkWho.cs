@@ -423,7 +423,8 @@ namespace Omron.Alranor.Modules.SystemLibrary
                     if (state.Nodes != null)
                     {
                         SysLibTrace.Trace("Find a Node : " + DumpNode(node));
-                        state.Nodes.Add(node);
+                        // The next reply's callback may already run: the list is not thread-safe.
+                        lock (state.Nodes) state.Nodes.Add(node);
                     }
                     if (state.NodeFound != null && state.DiscoveryAsyncResult != null)
                     {

@@ -118,11 +118,11 @@ namespace DirectLineDevice
 
         public void Unplug()
         {
-            HangUp();
+            // Unplugged: still installed, absent, and its driver reports it disabled; then the line ends.
+            DeviceList.Unplug(id);
             listener.Close();
             File.Delete(socketPath);
-            // Unplugged: still installed, absent, and its driver reports it disabled.
-            DeviceList.Unplug(id);
+            HangUp();
         }
 
         void Serve()

@@ -58,6 +58,24 @@ namespace Ppp.Tests
             device = null;
         }
 
+        /// <summary>
+        /// Ends the call from the device's side ("hangup" on its input); it stays plugged in.
+        /// </summary>
+        public void HangUp()
+        {
+            device.StandardInput.WriteLine("hangup");
+        }
+
+        /// <summary>
+        /// Kills the device stand-in: it stays listed present and enabled, its line answers no more.
+        /// </summary>
+        public void Kill()
+        {
+            device.Kill();
+            device.WaitForExit();
+            device = null;
+        }
+
         public void StartService()
         {
             StartService("OMRON_UC_Manager", "Omron.Alranor.Ppp.PppManagementService.exe");

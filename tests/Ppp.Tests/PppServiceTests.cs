@@ -36,49 +36,114 @@ namespace Ppp.Tests
     /// <summary>
     /// The client library (015) against the running service (016) and its USB agent (018).
     /// </summary>
-    public class PppClientTests : IClassFixture<RunningService>
+    public class PppClientTests : IClassFixture<RunningService>, IDisposable
     {
+        private const int Negotiate = (int)PppAgentStatus.Negotiate, Connected = (int)PppAgentStatus.Connected;
+        private readonly PppLab mLab;
+        private readonly List<int> mChanges = new List<int>();
+
+        public PppClientTests(RunningService service)
+        {
+            mLab = service.Lab;
+            PppNotification.StatusChange += OnStatusChange;
+            PppLab.Bounded(30000, () => PppNotification.Subscribe());
+        }
+
+        public void Dispose()
+        {
+            PppNotification.StatusChange -= OnStatusChange;
+        }
+
+        private void OnStatusChange(object sender, PppEventArgs e)
+        {
+            lock (mChanges) mChanges.Add((int)e.Status);
+        }
+
+        /// <summary>
+        /// Waits until count status changes have come since the last call and takes them, as
+        /// numbers: the status enum has aliases (e.g. Active = Connected).
+        /// </summary>
+        private int[] Changes(int count)
+        {
+            Assert.True(PppLab.Within(30000, () => { lock (mChanges) return mChanges.Count >= count; }), "status changes missing");
+            lock (mChanges)
+            {
+                int[] changes = mChanges.ToArray();
+                mChanges.Clear();
+                return changes;
+            }
+        }
+
         [Fact]
         public void AgentIsListedConnectedDisconnectedAndConnectedAgainWithItsStatusChanges()
         {
             PppLab.Bounded(90000, () => ListedConnectedDisconnectedAndConnectedAgain());
         }
 
-        private static void ListedConnectedDisconnectedAndConnectedAgain()
+        private void ListedConnectedDisconnectedAndConnectedAgain()
         {
-            var changes = new List<PppAgentStatus>();
-            EventHandler<PppEventArgs> handler = (sender, e) => { lock (changes) changes.Add(e.Status); };
-            PppNotification.StatusChange += handler;
-            try
-            {
-                PppNotification.Subscribe();
-                PppAgent agent = new PppService().GetAgents("Controller", true).Single();
-                Assert.Equal(PppLab.HardwareKey, agent.HardwareKey);
-                Assert.Equal("Controller " + PppLab.DeviceName, agent.Name);
-                Assert.Equal(PppAgentStatus.Connected, agent.Status);
-                Assert.Equal(IPAddress.Parse("127.0.77.1"), agent.GuestIPAddress);
-                Assert.Equal(IPAddress.Parse("127.0.77.2"), agent.HostIPAddress);
+            PppAgent agent = new PppService().GetAgents("Controller", true).Single();
+            Assert.Equal(PppLab.HardwareKey, agent.HardwareKey);
+            Assert.Equal("Controller " + PppLab.DeviceName, agent.Name);
+            Assert.Equal(PppAgentStatus.Connected, agent.Status);
+            Assert.Equal(IPAddress.Parse("127.0.77.1"), agent.GuestIPAddress);
+            Assert.Equal(IPAddress.Parse("127.0.77.2"), agent.HostIPAddress);
 
-                agent.Disconnect();
-                Assert.True(PppLab.Within(20000, () => { agent.Refresh(); return agent.Status == PppAgentStatus.Idle; }), "not Idle");
-                Assert.Equal(IPAddress.Parse("0.0.0.0"), agent.HostIPAddress);
+            agent.Disconnect();
+            Assert.True(PppLab.Within(20000, () => { agent.Refresh(); return agent.Status == PppAgentStatus.Idle; }), "not Idle");
+            Assert.Equal(IPAddress.Parse("0.0.0.0"), agent.HostIPAddress);
 
-                agent.Connect();
-                agent.Refresh();
-                Assert.Equal(PppAgentStatus.Connected, agent.Status);
-                Assert.Equal(IPAddress.Parse("127.0.77.2"), agent.HostIPAddress);
-                Assert.True(PppLab.Within(10000, () => { lock (changes) return changes.Count >= 4; }));
-                lock (changes)
-                {
-                    // Compared as numbers: the status enum has aliases (e.g. Active = Connected).
-                    var expected = new[] { PppAgentStatus.Disconnecting, PppAgentStatus.Idle, PppAgentStatus.Negotiate, PppAgentStatus.Connected };
-                    Assert.Equal(expected.Select(s => (int)s), changes.Take(4).Select(s => (int)s));
-                }
-            }
-            finally
-            {
-                PppNotification.StatusChange -= handler;
-            }
+            agent.Connect();
+            agent.Refresh();
+            Assert.Equal(PppAgentStatus.Connected, agent.Status);
+            Assert.Equal(IPAddress.Parse("127.0.77.2"), agent.HostIPAddress);
+            Assert.Equal(new[] { (int)PppAgentStatus.Disconnecting, (int)PppAgentStatus.Idle, Negotiate, Connected }, Changes(4));
+        }
+
+        [Fact]
+        public void DroppedLineIsDialledAgainAndAnUnpluggedDeviceDisconnectsTheAgentUntilPluggedIn()
+        {
+            PppLab.Bounded(120000, () => DroppedLineAndUnplug());
+        }
+
+        private void DroppedLineAndUnplug()
+        {
+            PppAgent agent = new PppService().GetAgents("Controller", true).Single();
+            mLab.HangUp();
+            Assert.Equal(new[] { Negotiate, Connected }, Changes(2));
+
+            mLab.Unplug();
+            Assert.Equal(new[] { (int)PppAgentStatus.Disconnected }, Changes(1));
+            agent.Refresh();
+            Assert.Equal(PppAgentStatus.Disconnected, agent.Status);
+            Assert.Equal(IPAddress.Parse("0.0.0.0"), agent.HostIPAddress);
+            Assert.Equal(0x201u, Assert.Throws<PppException>(() => agent.Connect()).ErrorInfo.DetailCode);
+
+            mLab.Plug();
+            Assert.Equal(new[] { Negotiate, Connected }, Changes(2));
+        }
+
+        [Fact]
+        public void ConnectToADeviceThatDoesNotAnswerEndsOnceTheAgentsRecoveryReachesItAgain()
+        {
+            PppLab.Bounded(120000, () => ConnectRecovers());
+        }
+
+        private void ConnectRecovers()
+        {
+            PppAgent agent = new PppService().GetAgents("Controller", true).Single();
+            agent.Disconnect();
+            Assert.True(PppLab.Within(20000, () => { agent.Refresh(); return agent.Status == PppAgentStatus.Idle; }), "not Idle");
+            mLab.Kill();
+            Changes(2);
+            var connect = System.Threading.Tasks.Task.Run(() => agent.Connect());
+            // Error 633: the agent disables the device, re-enables it and dials again.
+            Assert.Equal(new[] { Negotiate, (int)PppAgentStatus.Disconnected }, Changes(2));
+            Assert.False(connect.IsCompleted);
+            mLab.Plug();
+            Assert.True(connect.Wait(60000), "Connect did not return");
+            agent.Refresh();
+            Assert.Equal(PppAgentStatus.Connected, agent.Status);
         }
 
         [Fact]

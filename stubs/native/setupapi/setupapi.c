@@ -31,9 +31,16 @@
  * DeviceStatus (1 enabled, 2 disabled) under the device's Device Parameters and sets its named
  * event Global\OCUsbSerial_DeviceEnable or ...Disable. Mono keeps registry writes and named events
  * per process (and the registry's cache per application domain), so both are done through the
- * Mono runtime that hosts this library, in the caller's domain. */
+ * Mono runtime that hosts this library, in the caller's domain.
+ *
+ * Plugging and unplugging are the drivers' events too (Global\OCUsbSerial_Device... of the
+ * DirectLine driver, Global\OCUsbAc_Device... of the AbstractControl one): Windows shares them
+ * between processes, Mono does not, so once a service run by mono-service has enumerated devices
+ * a thread of this library reads the list every half second and, when a device has come (or
+ * gone), sets both drivers' Enable (or Disable) event in that process. */
 #include "devicelist.h"
 #include "../monohost.h"
+#include <unistd.h>
 
 #define DIGCF_PRESENT 0x2
 #define DIGCF_ALLCLASSES 0x4
@@ -88,8 +95,88 @@ int SetupDiClassGuidsFromName(const char *name, GUID *guids, uint32_t size, uint
     return 1;
 }
 
+/* Sets the named event (EventWaitHandle.OpenExisting) that code of the domain waits on; nothing
+ * when no one has made it. The calling thread must be attached to the runtime. */
+static void set_named_event(mono_host *m, void *domain, const char *name)
+{
+    void *event_class = m->class_from_name(m->corlib(), "System.Threading", "EventWaitHandle");
+    void *open = event_class ? m->method_from_name(event_class, "OpenExisting", 1) : NULL;
+    void *set = event_class ? m->method_from_name(event_class, "Set", 0) : NULL;
+    void *wait_handle = m->class_from_name(m->corlib(), "System.Threading", "WaitHandle");
+    void *close = wait_handle ? m->method_from_name(wait_handle, "Close", 0) : NULL;
+    void *args[1] = { m->new_string(domain, name) }, *exc = NULL;
+    if (!open || !set || !close) return;
+    void *event = m->invoke(open, NULL, args, &exc);
+    if (!event || exc) return;
+    m->invoke(set, event, NULL, &exc);
+    m->invoke(close, event, NULL, &exc);
+}
+
+/* True when a device present in a is not present in b. */
+static int presence_lost(stub_device *a, int na, stub_device *b, int nb)
+{
+    int i, j;
+    for (i = 0; i < na; i++) {
+        if (strcasecmp(a[i].field[F_PRESENT], "present") != 0) continue;
+        for (j = 0; j < nb; j++)
+            if (b[j].devinst == a[i].devinst && strcasecmp(b[j].field[F_PRESENT], "present") == 0) break;
+        if (j == nb) return 1;
+    }
+    return 0;
+}
+
+/* On a thread of its own that ends after it: a thread left attached to the runtime, or detached
+ * and still running, keeps the runtime from stopping. */
+static void *report_presence(void *change)
+{
+    mono_host m;
+    char name[64];
+    if (!mono_host_load(&m)) return NULL;
+    void *domain = m.root_domain(), *thread = m.attach(domain);
+    snprintf(name, sizeof name, "Global\\OCUsbSerial_Device%s", (char *)change);
+    set_named_event(&m, domain, name);
+    snprintf(name, sizeof name, "Global\\OCUsbAc_Device%s", (char *)change);
+    set_named_event(&m, domain, name);
+    if (thread) m.detach(thread);
+    return NULL;
+}
+
+static void *watch_thread(void *unused)
+{
+    stub_device *before, *now;
+    int n_before = devlist_read(&before), n_now;
+    for (;;) {
+        usleep(500000);
+        n_now = devlist_read(&now);
+        int plugged = presence_lost(now, n_now, before, n_before), unplugged = presence_lost(before, n_before, now, n_now);
+        free(before);
+        before = now;
+        n_before = n_now;
+        if (plugged) mono_host_run(report_presence, "Enable");
+        if (unplugged) mono_host_run(report_presence, "Disable");
+    }
+    return NULL;
+}
+
+/* Only in a service run by mono-service: the services wait on these events (a client does not,
+ * and a test that runs a service in its own process sets them itself). */
+static void start_watch(void)
+{
+    mono_host m;
+    pthread_t thread;
+    char command[4096] = "";
+    FILE *f = fopen("/proc/self/cmdline", "r");
+    size_t n = f ? fread(command, 1, sizeof command - 1, f) : 0;
+    if (f) fclose(f);
+    for (size_t i = 0; i < n; i++) if (!command[i]) command[i] = ' ';
+    if (strstr(command, "mono-service") && mono_host_load(&m) && pthread_create(&thread, NULL, watch_thread, NULL) == 0)
+        pthread_detach(thread);
+}
+
 void *SetupDiGetClassDevs(GUID *guid, int enumerator, void *hwnd, int flags)
 {
+    static pthread_once_t watching = PTHREAD_ONCE_INIT;
+    pthread_once(&watching, start_watch);
     stub_device *all;
     int n = devlist_read(&all), i;
     devinfo_set *set = calloc(1, sizeof *set);
@@ -158,26 +245,27 @@ static void *driver_report_thread(void *arg)
     mono_host m;
     if (!r->domain || !mono_host_load(&m)) return NULL;
     void *domain = r->domain, *thread = m.attach(domain), *exc = NULL;
-    void *registry = m.class_from_name(m.corlib(), "Microsoft.Win32", "Registry");
-    void *set_value = registry ? m.method_from_name(registry, "SetValue", 3) : NULL;
-    void *event_class = m.class_from_name(m.corlib(), "System.Threading", "EventWaitHandle");
-    void *open = event_class ? m.method_from_name(event_class, "OpenExisting", 1) : NULL;
-    void *set = event_class ? m.method_from_name(event_class, "Set", 0) : NULL;
-    void *wait_handle = m.class_from_name(m.corlib(), "System.Threading", "WaitHandle");
-    void *close = wait_handle ? m.method_from_name(wait_handle, "Close", 0) : NULL;
-    if (set_value) {
-        void *args[3] = { m.new_string(domain, r->key), m.new_string(domain, "DeviceStatus"), m.box(domain, m.int32_class(), &r->state) };
-        m.invoke(set_value, NULL, args, &exc);
+    /* Through a key that is closed again: the static Registry.SetValue leaves its key cached, and
+     * the process then no longer reads what other processes write there. */
+    void *key_class = m.class_from_name(m.corlib(), "Microsoft.Win32", "RegistryKey");
+    void *open_base = key_class ? m.method_from_name(key_class, "OpenBaseKey", 2) : NULL;
+    void *create = key_class ? m.method_from_name(key_class, "CreateSubKey", 1) : NULL;
+    void *set_value = key_class ? m.method_from_name(key_class, "SetValue", 2) : NULL;
+    void *flush = key_class ? m.method_from_name(key_class, "Flush", 0) : NULL;
+    void *close = key_class ? m.method_from_name(key_class, "Close", 0) : NULL;
+    int32_t hive = (int32_t)0x80000002, view = 0;   /* RegistryHive.LocalMachine, RegistryView.Default */
+    void *base_args[2] = { &hive, &view };
+    void *base = open_base && create && set_value && flush && close ? m.invoke(open_base, NULL, base_args, &exc) : NULL;
+    void *name[1] = { base && !exc ? m.new_string(domain, r->key) : NULL };
+    void *key = name[0] ? m.invoke(create, base, name, &exc) : NULL;
+    if (key && !exc) {
+        void *args[2] = { m.new_string(domain, "DeviceStatus"), m.box(domain, m.int32_class(), &r->state) };
+        m.invoke(set_value, key, args, &exc);
+        m.invoke(flush, key, NULL, &exc);
+        m.invoke(close, key, NULL, &exc);
     }
-    if (open && set && close) {
-        void *name[1] = { m.new_string(domain, r->state == 2 ? "Global\\OCUsbSerial_DeviceDisable" : "Global\\OCUsbSerial_DeviceEnable") };
-        exc = NULL;
-        void *event = m.invoke(open, NULL, name, &exc);   /* no one waiting: not opened, nothing to set */
-        if (event && !exc) {
-            m.invoke(set, event, NULL, &exc);
-            m.invoke(close, event, NULL, &exc);
-        }
-    }
+    if (base) m.invoke(close, base, NULL, &exc);
+    set_named_event(&m, domain, r->state == 2 ? "Global\\OCUsbSerial_DeviceDisable" : "Global\\OCUsbSerial_DeviceEnable");
     if (thread) m.detach(thread);
     return NULL;
 }
@@ -199,7 +287,7 @@ int SetupDiCallClassInstaller(uint32_t function, void *handle, SP_DEVINFO_DATA *
     if (function != DIF_PROPERTYCHANGE || !dev || (state != 1 && state != 2)) return 0;
     void *(*domain_get)(void) = dlsym(RTLD_DEFAULT, "mono_domain_get");
     driver_report r = { .state = state, .domain = domain_get ? domain_get() : NULL };
-    snprintf(r.key, sizeof r.key, "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Enum\\%s\\Device Parameters", dev->field[F_ID]);
+    snprintf(r.key, sizeof r.key, "SYSTEM\\CurrentControlSet\\Enum\\%s\\Device Parameters", dev->field[F_ID]);
     mono_host_run(driver_report_thread, &r);
     return 1;
 }
