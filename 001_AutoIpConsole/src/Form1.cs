@@ -384,8 +384,17 @@ namespace AutoIpConsole
             }
             catch (Exception ex)
             {
-                SvcCtrl.Refresh();
-                MessageBox.Show(this, ex.Message + Environment.NewLine + "Status:" + SvcCtrl.Status.ToString(),
+                string status;
+                try
+                {
+                    SvcCtrl.Refresh();
+                    status = SvcCtrl.Status.ToString();
+                }
+                catch
+                {
+                    status = string.Empty;
+                }
+                MessageBox.Show(this, ex.Message + Environment.NewLine + "Status:" + status,
                     "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
 
