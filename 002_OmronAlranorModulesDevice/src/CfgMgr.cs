@@ -41,7 +41,7 @@ namespace Omron.Alranor.Modules.Device
 		/// <param name="Machine">ゼロまたはリモートコンピューター上のデバイスノード構造へのハンドル</param>
 		/// <returns>CR_SUCCESSが返された場合、関数は成功</returns>
 		[DllImport("Cfgmgr32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-		public static extern uint CM_Locate_DevNode_Ex(ref uint devInst, IntPtr DeviceID, ulong Flags, IntPtr Machine);
+		public static extern uint CM_Locate_DevNode_Ex(ref uint devInst, IntPtr DeviceID, uint Flags, IntPtr Machine);
 		#endregion
 
 		#region CM_Reenumerate_DevNode_Ex
@@ -53,7 +53,7 @@ namespace Omron.Alranor.Modules.Device
 		/// <param name="Machine">ゼロまたはリモートコンピューク上のデバイスノード構造へのハンドル</param>
 		/// <returns>戻り値は成功を示すCR_SUCCESSです。</returns>
 		[DllImport("Cfgmgr32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-		public static extern uint CM_Reenumerate_DevNode_Ex(uint devInst, ulong Flags, IntPtr Machine);
+		public static extern uint CM_Reenumerate_DevNode_Ex(uint devInst, uint Flags, IntPtr Machine);
 		#endregion
 
 		/// <summary>

@@ -27,7 +27,7 @@ int CM_Get_Device_ID(uint32_t devinst, uint16_t *buffer, int length, int flags)
 }
 
 /* The root device node (a null device id): handle 0. */
-uint32_t CM_Locate_DevNode_Ex(uint32_t *devinst, void *device_id, uint64_t flags, void *machine)
+uint32_t CM_Locate_DevNode_Ex(uint32_t *devinst, void *device_id, uint32_t flags, void *machine)
 {
     if (!devinst || device_id) return CR_NO_SUCH_DEVINST;
     *devinst = 0;
@@ -35,7 +35,7 @@ uint32_t CM_Locate_DevNode_Ex(uint32_t *devinst, void *device_id, uint64_t flags
 }
 
 /* Re-enumeration: the list is read afresh at each enumeration already. */
-uint32_t CM_Reenumerate_DevNode_Ex(uint32_t devinst, uint64_t flags, void *machine)
+uint32_t CM_Reenumerate_DevNode_Ex(uint32_t devinst, uint32_t flags, void *machine)
 {
     return CR_SUCCESS;
 }
