@@ -32,7 +32,7 @@ namespace Omron.Alranor.Modules.Device
 		/// <summary>
 		/// 全インストール済みデバイスが含まれる
 		/// </summary>
-		S_ALLDEVICES = 0x00000004,
+		S_ALLDEVICES = 0x00000000,
 
 		// Names the PPP (011) and Serial (012, 021) parts use for the same scopes.
 		AllHardware = S_ALLDEVICES,
@@ -501,8 +501,12 @@ namespace Omron.Alranor.Modules.Device
 			key.Close();
 			if (path == null)
 				return null;
-			// ImagePath is taken as relative to WINDIR. For example, C:\Windows and
+			// A relative ImagePath is taken as relative to WINDIR. For example, C:\Windows and
 			// system32\drivers\x.sys give C:\Windows\system32\drivers\x.sys.
+			if (path.StartsWith(@"\SystemRoot\", StringComparison.OrdinalIgnoreCase))
+				path = path.Substring(@"\SystemRoot\".Length);
+			else if (path.StartsWith("\\") || (path.Length > 1 && path[1] == ':'))
+				return path;
 			return Environment.GetEnvironmentVariable("WINDIR") + "\\" + path;
 		}
 
@@ -518,7 +522,7 @@ namespace Omron.Alranor.Modules.Device
 			// The buffer holds one GUID, so for a name that maps to several GUIDs only the first
 			// is returned. Failure raises SetupApiFailureException with the class name and the
 			// system error text.
-			if (!Setup.SetupDiClassGuidsFromName(Class, ref guid, 1, out cnt))
+			if (!Setup.SetupDiClassGuidsFromName(Class, ref guid, 1, out cnt) || cnt == 0)
 				throw new SetupApiFailureException("SetupDiClassGuidsFromName()", Class + " " + GetErrorMessage((uint)Marshal.GetLastWin32Error()));
 			return guid;
 		}
