@@ -535,7 +535,7 @@ namespace Omron.Alranor.Modules.Messaging
 				HttpTrace.TraceSource.Trace(
 					String.Format("HttpConnection.ConnectSocket Timeout={0}", mTimeout));
 
-				IAsyncResult ar = socket.BeginConnect(request.Address.Host, cHttpDefault, null, null);
+				IAsyncResult ar = socket.BeginConnect(request.Address.Host, request.Address.Port, null, null);
 				ar.AsyncWaitHandle.WaitOne(mTimeout, true);
 
 				LingerOption option = new LingerOption(true, 0);
@@ -612,7 +612,15 @@ namespace Omron.Alranor.Modules.Messaging
 					}
 					request.ContentLength = binaryData.Length;
 					Stream requestStream = request.GetRequestStream();
-					requestStream.Write(binaryData, 0, binaryData.Length);
+					try
+					{
+						requestStream.Write(binaryData, 0, binaryData.Length);
+					}
+					catch
+					{
+						request.Abort();
+						throw;
+					}
 					requestStream.Close();
 				}
 				HttpTrace.TraceSource.Trace(

@@ -164,6 +164,32 @@ namespace Messaging.Tests
         }
 
         [Fact]
+        public void ConnectCheckProbesThePortOfTheAddress()
+        {
+            string read = Fresh.Run(() =>
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ConnectionSystem.RootKeyPath + @"\HTTP"))
+                {
+                    key.SetValue("EnableConnectCheck", 1);
+                }
+                try
+                {
+                    using (var peer = new TestPeer("127.0.0.2"))
+                    {
+                        var connection = new HttpConnection(peer.Address + "echo");
+                        connection.Connect();
+                        return connection.Request("x").GetString();
+                    }
+                }
+                finally
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(ConnectionSystem.RootKeyPath + @"\HTTP");
+                }
+            });
+            Assert.Equal("POST /echo x", read);
+        }
+
+        [Fact]
         public void LicenceIsRefusedAndEachConnectionWritesItsNoticeOncePerProcess()
         {
             string notices = Fresh.Run(() =>

@@ -8,7 +8,7 @@ using System.Threading;
 namespace Messaging.Tests
 {
     /// <summary>
-    /// A local HTTP peer on 127.0.0.1: "/missing" gives 404, "/slow" answers after 1.5 s,
+    /// A local HTTP peer on 127.0.0.1 (or another loopback address): "/missing" gives 404, "/slow" answers after 1.5 s,
     /// any other path answers "METHOD path body" as text.
     /// </summary>
     sealed class TestPeer : IDisposable
@@ -16,13 +16,13 @@ namespace Messaging.Tests
         readonly HttpListener listener = new HttpListener();
         public readonly string Address;
 
-        public TestPeer()
+        public TestPeer(string host = "127.0.0.1")
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Address = "http://127.0.0.1:" + port + "/";
+            Address = "http://" + host + ":" + port + "/";
             listener.Prefixes.Add(Address);
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
