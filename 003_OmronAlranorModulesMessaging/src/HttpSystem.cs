@@ -140,7 +140,7 @@ namespace Omron.Alranor.Modules.Messaging
 			{
 				HttpTrace.TraceSource.Trace("HttpSystem() Construct");
 
-				RegistryKey regKey = Registry.LocalMachine.OpenSubKey(mKeyPath, false);
+				using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(mKeyPath, false))
 
 				if (regKey != null)
 				{
