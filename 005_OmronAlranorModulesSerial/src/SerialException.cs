@@ -8,7 +8,7 @@ namespace Omron.Alranor.Modules.Serial
     /// <summary>
     /// シリアル通信コンポーネント用例外クラス
     /// </summary>
-    [DataContract()]
+    [Serializable()]
     public class SerialException : ApplicationException
     {
         #region フィールド
@@ -89,7 +89,25 @@ namespace Omron.Alranor.Modules.Serial
             // イベントログ出力
             Logger.TraceWarning("[Message]\n" + info.Message);
         }
+
+        protected SerialException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            this.ErrorInfo = new ErrorInformation(info.GetUInt32("ErrorInfo.SubCode"), info.GetUInt32("ErrorInfo.DetailCode"), info.GetString("ErrorInfo.Message"));
+            this.ErrorInfo.MainCode = info.GetUInt32("ErrorInfo.MainCode");
+            this.Status = (StatusCode)info.GetValue("Status", typeof(StatusCode));
+        }
         #endregion
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("ErrorInfo.MainCode", this.ErrorInfo.MainCode);
+            info.AddValue("ErrorInfo.SubCode", this.ErrorInfo.SubCode);
+            info.AddValue("ErrorInfo.DetailCode", this.ErrorInfo.DetailCode);
+            info.AddValue("ErrorInfo.Message", this.ErrorInfo.Message);
+            info.AddValue("Status", this.Status, typeof(StatusCode));
+        }
 
         #region プロパティ
         /// <summary>

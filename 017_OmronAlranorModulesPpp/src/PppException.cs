@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace Omron.Alranor.Modules.Ppp
 {
-    [DataContract]
+    [Serializable]
     public class PppException : ApplicationException
     {
         private ErrorInformation error;
@@ -33,6 +33,22 @@ namespace Omron.Alranor.Modules.Ppp
             : base( info.Message )
         {
             this.error = info;
+        }
+
+        protected PppException( SerializationInfo info, StreamingContext context )
+            : base( info, context )
+        {
+            this.error = new ErrorInformation( info.GetUInt32( "ErrorInfo.SubCode" ), info.GetUInt32( "ErrorInfo.DetailCode" ), info.GetString( "ErrorInfo.Message" ) );
+            this.error.MainCode = info.GetUInt32( "ErrorInfo.MainCode" );
+        }
+
+        public override void GetObjectData( SerializationInfo info, StreamingContext context )
+        {
+            base.GetObjectData( info, context );
+            info.AddValue( "ErrorInfo.MainCode", this.error.MainCode );
+            info.AddValue( "ErrorInfo.SubCode", this.error.SubCode );
+            info.AddValue( "ErrorInfo.DetailCode", this.error.DetailCode );
+            info.AddValue( "ErrorInfo.Message", this.error.Message );
         }
 
         [DataMember]
