@@ -27,7 +27,8 @@ namespace GacRemove {
                     ExcludeFiles = GetExcludeFiles(xn);
                 }
             }
-            catch {
+            catch(Exception ex) {
+                Console.Error.WriteLine(ex);
             }
         }
         /// <summary>
