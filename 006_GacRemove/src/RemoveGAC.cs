@@ -123,9 +123,9 @@ namespace GacRemove {
             // neutral.
             if(file.Name.Contains("resource"))
                 culture = "ja";
-            // The key is the file name joined to its file version, so the same name and version
-            // found twice makes Add throw and ends the whole run.
-            assemblies.Add(file.Name + verison.FileVersion, new AssemblyFile(filepath, file.Name, verison.FileVersion, culture, file.CreationTime.ToString("yyyy/MM/dd HH:mm:ss"), file.LastWriteTime.ToString("yyyy/MM/dd HH:mm:ss")));
+            // The key is the full file path, so copies of the same name and version in different
+            // folders are all kept, and a path found twice is stored once.
+            assemblies[filepath] = new AssemblyFile(filepath, file.Name, verison.FileVersion, culture, file.CreationTime.ToString("yyyy/MM/dd HH:mm:ss"), file.LastWriteTime.ToString("yyyy/MM/dd HH:mm:ss"));
         }
         /// <summary>
         /// ログファイルへの保存
