@@ -203,6 +203,8 @@ namespace SystemLibMonitor
             if (mNetType == "Gateway.EIP")
             {
                 // すべてのネットワーク種別から該当を拾って回す
+                try
+                {
                 foreach (string usbtype in browser.GetNetworkTypes().Where(net => net.StartsWith("Usb.")).ToList())
                 {
                     // 各グループの配下にある接続先を取得
@@ -223,21 +225,26 @@ namespace SystemLibMonitor
                         tempnode.Text = tempnode.Text + " [" + usbNode.Model + "] " + usbNode.Name;
 
                         computer.Nodes.Add(tempnode);
-                        // The browse loop pairs mBrowser and parents by index, so each gateway
-                        // node is appended in the same order as its browser.
-                        parents.Add(tempnode);
 
                         try
                         {
                             // The gateway device's address string is parsed as an IP address; a
                             // parse failure is logged and no browser is added for that group.
                             mBrowser.Add(new NetworkBrowser(System.Net.IPAddress.Parse(usbNode.Address)));
+                            // The browse loop pairs mBrowser and parents by index, so each gateway
+                            // node is appended in the same order as its browser.
+                            parents.Add(tempnode);
                         }
                         catch(Exception ex)
                         {
                             DumpErrorMessage(ex);
                         }
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    DumpErrorMessage(ex);
                 }
 
                 // No usable gateway: shows a "not found" node, releases the click handler's lock
@@ -454,6 +461,8 @@ namespace SystemLibMonitor
                         {
                             // 同期デバイス探索
                             networkTreeView.BeginUpdate();
+                            try
+                            {
                             // In synchronous mode, DiscoverNodes blocks the UI thread for up to
                             // the timeout. Devices are then added in one AddRange between
                             // BeginUpdate and EndUpdate, so the tree redraws once.
@@ -478,7 +487,11 @@ namespace SystemLibMonitor
                                 AppendLogMessage("Found a node - " + Utility.NodeToString(node));
                             }
                             subNode.Nodes.AddRange(children.ToArray());
-                            networkTreeView.EndUpdate();
+                            }
+                            finally
+                            {
+                                networkTreeView.EndUpdate();
+                            }
                             AppendLogMessage("Finished discovery - " + subNode.Text);
                             subNode.RefreshText();
                         }
