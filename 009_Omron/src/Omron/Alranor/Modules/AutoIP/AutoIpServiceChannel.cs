@@ -25,10 +25,16 @@ namespace Omron.Alranor.Modules.AutoIP
                     throw new AutoIpServiceException(ServiceErrorStatus.NotInstalled, Resources.ErrorNotInstalled, e);
                 }
             }
-            if (mService.State == AutoIpServiceState.ApipaEnabled) {
+            AutoIpServiceState state;
+            try {
+                state = mService.State;
+            } catch (InvalidOperationException e) {
+                throw new AutoIpServiceException(ServiceErrorStatus.NotInstalled, Resources.ErrorNotInstalled, e);
+            }
+            if (state == AutoIpServiceState.ApipaEnabled) {
                 throw new AutoIpServiceException(ServiceErrorStatus.ApipaEnabled, Resources.ErrorSafeMode, null);
-            } else if (mService.State != AutoIpServiceState.Running) {
-                throw new AutoIpServiceException(ServiceErrorStatus.NotRunning, string.Format(Resources.ErrorServiceNotRunning, mService.State.ToString()), null);
+            } else if (state != AutoIpServiceState.Running) {
+                throw new AutoIpServiceException(ServiceErrorStatus.NotRunning, string.Format(Resources.ErrorServiceNotRunning, state.ToString()), null);
             }
         }
 	}
