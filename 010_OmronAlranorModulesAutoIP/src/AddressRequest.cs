@@ -132,7 +132,7 @@ namespace Omron.Alranor.Modules.AutoIP
                         {
                             AutoIpLogger.ArpTrace.TraceInformation(
                                 "Found host that has same IP . MAC is " + 
-                                arp.TargetHardwareAddress.ToString());
+                                arp.SenderHardwareAddress.ToString());
                             mRejectList.Add(mTryIPAddress.ToString());
                             this.SetNextIPAddress();
                             // The break leaves only the probe loop; the outer loop then starts
