@@ -40,13 +40,13 @@ public class IPConfigConst
 	public const int ERROR_INSUFFICIENT_BUFFER = 122;
 
 	/// <summary>ERROR_INVALID_DATA</summary>
-	public const int ERROR_INVALID_DATA = 1804;
+	public const int ERROR_INVALID_DATA = 13;
 
 	/// <summary>ERROR_INVALID_PARAMETER</summary>
 	public const int ERROR_INVALID_PARAMETER = 87;
 
 	/// <summary>ERROR_NO_DATA</summary>
-	public const int ERROR_NO_DATA = 233;
+	public const int ERROR_NO_DATA = 232;
 
 	/// <summary>ERROR_NOT_SUPPORTED</summary>
 	public const int ERROR_NOT_SUPPORTED = 50;
@@ -124,7 +124,7 @@ public class MemoryCopier
 	/// <param name="src">入力元のバイト配列</param>
 	/// <param name="size">サイズ</param>
 	/// <returns>なし</returns>
-	[DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+	[DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
 	public static extern void ByteArray_To_FixedInfo(
 		ref FixedInfo dst,
 		byte[] src,
@@ -138,7 +138,7 @@ public class MemoryCopier
 	/// <param name="src">入力元のintptr</param>
 	/// <param name="size">サイズ</param>
 	/// <returns>なし</returns>
-	[DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+	[DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
 	public static extern void IntPtr_To_IPAddrString(
 		ref IPAddrString dst,
 		IntPtr src,
@@ -152,7 +152,7 @@ public class MemoryCopier
 	/// <param name="src">入力元のバイト配列</param>
 	/// <param name="size">サイズ</param>
 	/// <returns>なし</returns>
-	[DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+	[DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
 	public static extern void ByteArray_To_IPAdapterInfo(
 		ref IPAdapterInfo dst,
 		byte[] src,
@@ -166,7 +166,7 @@ public class MemoryCopier
 	/// <param name="src">入力元のintptr</param>
 	/// <param name="size">サイズ</param>
 	/// <returns>なし</returns>
-	[DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+	[DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
 	public static extern void IntPtr_To_IPAdapterInfo(
 		ref IPAdapterInfo dst,
 		IntPtr src,
@@ -180,7 +180,7 @@ public class MemoryCopier
 	/// <param name="src">入力元のByte参照</param>
 	/// <param name="size">サイズ</param>
 	/// <returns>なし</returns>
-	[DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+	[DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
 	public static extern void ByteRef_To_Int(
 		ref int dst,
 		ref byte src,
@@ -194,7 +194,7 @@ public class MemoryCopier
 	/// <param name="src">入力元のByte</param>
 	/// <param name="size">サイズ</param>
 	/// <returns>なし</returns>
-	[DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+	[DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
 	public static extern void ByteRef_To_IPAdapterIndexMap(
 		ref IPAdapterIndexMap dst,
 		ref byte src,
