@@ -431,11 +431,11 @@ namespace Omron.Alranor.Modules.AutoIP
 					// The loop ends when NextPointer is zero. The do-while always processes the
 					// first record, which exists once info is non-null.
 					next = AdapterInfo.NextPointer;
-					if (next.ToInt32() != 0)
+					if (next != IntPtr.Zero)
 					{
 						MemoryCopier.IntPtr_To_IPAdapterInfo(ref AdapterInfo, next, Marshal.SizeOf(AdapterInfo));
 					}
-				} while (next.ToInt32() != 0);
+				} while (next != IntPtr.Zero);
 			}
 		}
 
@@ -488,7 +488,7 @@ namespace Omron.Alranor.Modules.AutoIP
 						addressList.Add(AdapterInfo.IPAddressList.IPAddressString);
 						AutoIpLogger.ServiceTrace.TraceInformation("ListItem.IPAddressString: " + AdapterInfo.IPAddressList.IPAddressString);
 						IntPtr currentAddress = AdapterInfo.IPAddressList.NextPointer;
-						while (currentAddress.ToInt32() != 0)
+						while (currentAddress != IntPtr.Zero)
 						{
 							MemoryCopier.IntPtr_To_IPAddrString(ref AddressList, currentAddress, Marshal.SizeOf(AddressList));
 							addressList.Add(AddressList.IPAddressString);
@@ -508,11 +508,11 @@ namespace Omron.Alranor.Modules.AutoIP
 						}
 					}
 					next = AdapterInfo.NextPointer;
-					if (next.ToInt32() != 0)
+					if (next != IntPtr.Zero)
 					{
 						MemoryCopier.IntPtr_To_IPAdapterInfo(ref AdapterInfo, next, Marshal.SizeOf(AdapterInfo));
 					}
-				} while (next.ToInt32() != 0);
+				} while (next != IntPtr.Zero);
 			}
 		}
 	}
