@@ -130,11 +130,10 @@ namespace Omron.Alranor.Modules.Ppp
             // no error, costing an extra channel per call.
             CheckServiceState();
 
+            IPppWcfHost proxy = GetChannel();
             try
             {
-                IPppWcfHost proxy = GetChannel();
-                // The channel is closed only on success; on a fault or other exception it is left
-                // unclosed.
+                // The channel is closed on success and aborted on an exception other than a fault.
                 info = proxy.GetAgentInformation(agentName);
                 ((IClientChannel)proxy).Close();
             }
@@ -144,6 +143,11 @@ namespace Omron.Alranor.Modules.Ppp
                 // exceptions pass through unwrapped.
                 throw new PppException(ex.Detail);
             }
+            catch
+            {
+                ((IClientChannel)proxy).Abort();
+                throw;
+            }
         }
 
         /// <summary>Connects the PPP connection.</summary>
@@ -151,15 +155,20 @@ namespace Omron.Alranor.Modules.Ppp
         {
             CheckServiceState();
 
+            IPppWcfHost proxy = GetChannel();
             try
             {
-                IPppWcfHost proxy = GetChannel();
                 proxy.Connect(agentName);
                 ((IClientChannel)proxy).Close();
             }
             catch (FaultException<ErrorInformation> ex)
             {
                 throw new PppException(ex.Detail);
+            }
+            catch
+            {
+                ((IClientChannel)proxy).Abort();
+                throw;
             }
         }
 
@@ -168,9 +177,9 @@ namespace Omron.Alranor.Modules.Ppp
         {
             CheckServiceState();
 
+            IPppWcfHost proxy = GetChannel();
             try
             {
-                IPppWcfHost proxy = GetChannel();
                 // The service contract spells this operation as shown.
                 proxy.Disonnect(agentName);
                 ((IClientChannel)proxy).Close();
@@ -178,6 +187,11 @@ namespace Omron.Alranor.Modules.Ppp
             catch (FaultException<ErrorInformation> ex)
             {
                 throw new PppException(ex.Detail);
+            }
+            catch
+            {
+                ((IClientChannel)proxy).Abort();
+                throw;
             }
         }
 
@@ -227,9 +241,19 @@ namespace Omron.Alranor.Modules.Ppp
 
             // Check if the config file is read without error.
             IPppWcfHost proxy = GetChannel();
+            ErrorInformation serverError;
+            try
+            {
+                serverError = proxy.GetError();
+            }
+            catch
+            {
+                ((IClientChannel)proxy).Abort();
+                throw;
+            }
             // A non-null error from the service means it started but failed to read its
             // configuration, reported as error 3.
-            if (proxy.GetError() != null)
+            if (serverError != null)
             {
                 ((IClientChannel)proxy).Close();
                 throw new PppException(1u, 3u, Resources.IDS_E_ServiceNotWorking);
@@ -275,9 +299,9 @@ namespace Omron.Alranor.Modules.Ppp
         {
             CheckServiceState();
 
+            IPppWcfHost proxy = GetChannel();
             try
             {
-                IPppWcfHost proxy = GetChannel();
                 bool bExist = proxy.IsExistAgent(agentName);
                 ((IClientChannel)proxy).Close();
                 return bExist;
@@ -285,6 +309,11 @@ namespace Omron.Alranor.Modules.Ppp
             catch (FaultException<ErrorInformation> ex)
             {
                 throw new PppException(ex.Detail);
+            }
+            catch
+            {
+                ((IClientChannel)proxy).Abort();
+                throw;
             }
         }
 

@@ -109,6 +109,11 @@ namespace Omron.Alranor.Modules.Ppp
                 // 想定するエラー
                 throw new PppException(ex.Detail);
             }
+            catch
+            {
+                ((IClientChannel)channel).Abort();
+                throw;
+            }
 
             // エージェントインスタンスへの参照リスト作成
             List<PppAgent> agents = new List<PppAgent>();
@@ -166,8 +171,17 @@ namespace Omron.Alranor.Modules.Ppp
             IPppWcfHost channel = GetChannel();
 
             // 直近サーバ側で発生したエラーの情報を取得
-            ErrorInformation errorInfo = channel.GetError();
-            ((IClientChannel)channel).Close();
+            ErrorInformation errorInfo;
+            try
+            {
+                errorInfo = channel.GetError();
+                ((IClientChannel)channel).Close();
+            }
+            catch
+            {
+                ((IClientChannel)channel).Abort();
+                throw;
+            }
             // The value is whatever the host returned; CheckServiceState treats a non-null value
             // as a server-side error.
             return errorInfo;
@@ -213,7 +227,17 @@ namespace Omron.Alranor.Modules.Ppp
             IPppWcfHost channel = GetChannel();
 
             // サービス側でエラーが発生していないかチェック
-            if (channel.GetError() != null)
+            ErrorInformation serverError;
+            try
+            {
+                serverError = channel.GetError();
+            }
+            catch
+            {
+                ((IClientChannel)channel).Abort();
+                throw;
+            }
+            if (serverError != null)
             {
                 ((IClientChannel)channel).Close();
                 // The channel is closed before throwing, so a failed check leaves no open channel
