@@ -243,7 +243,7 @@ namespace Omron.Alranor.Modules.Ppp
                         IPppAgent agent = AgentList.Find(group, hardwareKey);
                         // The agent stays in AgentList; it is only told that the device was
                         // uninstalled.
-                        agent.PostMessage(new DeviceUninstalledMessage());
+                        if (agent != null) agent.PostMessage(new DeviceUninstalledMessage());
                     }
                 }
             }
@@ -318,7 +318,7 @@ namespace Omron.Alranor.Modules.Ppp
                     foreach (String group in groups)
                     {
                         IPppAgent agent = AgentList.Find(group, hardwareKey);
-                        agent.PostMessage(new DeviceDisconnectedMessage());
+                        if (agent != null) agent.PostMessage(new DeviceDisconnectedMessage());
                     }
                 }
             }
