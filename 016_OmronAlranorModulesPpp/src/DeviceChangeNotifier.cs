@@ -104,14 +104,6 @@ namespace Omron.Alranor.Modules.Ppp
         public void Stop()
         {
             PppLogger.DeviceNotifyTrace.Trace("DeviceChangeNotifier Stoping.");
-            if (notifyDevEnable != null)
-            {
-                notifyDevEnable.Close();
-            }
-            if (notifyDevDisable != null)
-            {
-                notifyDevDisable.Close();
-            }
             try
             {
                 if (thread != null)
@@ -119,11 +111,20 @@ namespace Omron.Alranor.Modules.Ppp
                     // Execute never leaves its loop on its own; aborting the thread is the only
                     // way it ends.
                     thread.Abort();
+                    thread.Join();
                 }
             }
             catch (Exception exception)
             {
                 throw new PppException(ErrorCode.Critical, 0x403, Resources.IDS_E_DeviceChangeNotifierStop, exception);
+            }
+            if (notifyDevEnable != null)
+            {
+                notifyDevEnable.Close();
+            }
+            if (notifyDevDisable != null)
+            {
+                notifyDevDisable.Close();
             }
             PppLogger.DeviceNotifyTrace.Trace("DeviceChangeNotifier Stoped.");
         }
@@ -176,13 +177,21 @@ namespace Omron.Alranor.Modules.Ppp
                 // also as Connected once RAS lists them.
                 foreach (KeyValuePair<string, bool> item in prev)
                 {
-                    PppLogger.EventLog.TraceInformation("Installed : " + item.Key);
-                    manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceInstalled, item.Key));
-
-                    if (item.Value == true && WaitDeviceArrivaled(item.Key) == true)
+                    try
                     {
-                        PppLogger.EventLog.TraceInformation("Connected : " + item.Key);
-                        manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceConnected, item.Key));
+                        PppLogger.EventLog.TraceInformation("Installed : " + item.Key);
+                        manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceInstalled, item.Key));
+
+                        if (item.Value == true && WaitDeviceArrivaled(item.Key) == true)
+                        {
+                            PppLogger.EventLog.TraceInformation("Connected : " + item.Key);
+                            manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceConnected, item.Key));
+                        }
+                    }
+                    catch (Exception itemException)
+                    {
+                        new PppException(ErrorCode.Critical, 0x404, Resources.IDS_E_DeviceChangeNotifierRunning, itemException);
+                        PppLogger.EventLog.TraceInformation("Check USB connection status error : " + item.Key + " : " + itemException.Message);
                     }
                 }
 
@@ -271,20 +280,29 @@ namespace Omron.Alranor.Modules.Ppp
                     //接続/切断を監視する
                     foreach (KeyValuePair<String, bool> item in next)
                     {
-                        // Only keys present in both snapshots, not waiting for reinstall, and
-                        // whose connected flag changed.
-                        if ((prev.ContainsKey(item.Key) == true) && (listUninstall.Contains(item.Key) == false) && (prev[item.Key] != item.Value))
+                        // Only keys present in both snapshots whose connected flag changed. A key
+                        // still waiting for reinstall is reported as Reinstalled when it connects.
+                        if ((prev.ContainsKey(item.Key) == true) && (prev[item.Key] != item.Value))
                         {
                             if (item.Value == true)
                             {
                                 if (WaitDeviceArrivaled(item.Key) == true)
                                 {
+                                    if (listUninstall.Remove(item.Key) == true)
+                                    {
+                                        PppLogger.EventLog.TraceInformation("Reinstalled : " + item.Key);
+                                        RasConnectionManager.Increment(item.Key);
+                                        manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceReinstalled, item.Key));
+                                    }
+                                    else
+                                    {
                                     PppLogger.EventLog.TraceInformation("Connected : " + item.Key);
                                     RasConnectionManager.Increment(item.Key);
                                     manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceConnected, item.Key));
+                                    }
                                 }
                             }
-                            else
+                            else if (listUninstall.Contains(item.Key) == false)
                             {
                                 PppLogger.EventLog.TraceInformation("Disconnected : " + item.Key);
                                 manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceDisconnected, item.Key));
@@ -300,6 +318,8 @@ namespace Omron.Alranor.Modules.Ppp
                 catch (Exception exception)
                 {
                     new PppException(ErrorCode.Critical, 0x404, Resources.IDS_E_DeviceChangeNotifierRunning, exception);
+                    PppLogger.EventLog.TraceInformation("Device change scan error : " + exception.Message);
+                    prev = next;
                 }
             }
         }
@@ -394,6 +414,7 @@ namespace Omron.Alranor.Modules.Ppp
                 }
                 catch (Exception)
                 {
+                    System.Threading.Thread.Sleep(1000);
                 }
             }
             new PppException(ErrorCode.Critical, 0x405, Resources.IDS_E_DeviceChangeNotifierTimeout);
@@ -420,8 +441,8 @@ namespace Omron.Alranor.Modules.Ppp
                 {
                     PppLogger.EventLog.TraceInformation("[" + "Remote Access Connection Manager" + "] Service restarting.");
                     ctrl.Start();
-                    // This waits with no timeout until the service reports Running.
-                    ctrl.WaitForStatus(ServiceControllerStatus.Running);
+                    // This waits up to the three-minute check interval until the service reports Running.
+                    ctrl.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(180));
                     PppLogger.EventLog.TraceInformation("[" + "Remote Access Connection Manager" + "] Service restarted.");
                 }
             }
