@@ -136,22 +136,32 @@ namespace Omron.Alranor.Modules.Ppp
                 PppLogger.EventLog.TraceInformation(Properties.ServiceResources.IDS_Event_ServiceStopping);
 
                 // WCFの停止処理
-                this.wcf.Stop();
-
-                if( this.notifier != null )
+                try
                 {
-                    // The notifier, which reports device changes to the agent manager, is stopped
-                    // before that manager is terminated.
-                    this.notifier.Stop();
+                    this.wcf.Stop();
                 }
-
-                if (this.agentManager != null)
+                finally
                 {
-                    this.agentManager.Terminate(this);
-                    this.agentManager.Stop();
-                    // Blocks with no timeout until the manager sets TerminateEvent; if it is never
-                    // set, OnStop does not return.
-                    this.agentManager.TerminateEvent.WaitOne();
+                    try
+                    {
+                        if( this.notifier != null )
+                        {
+                            // The notifier, which reports device changes to the agent manager, is stopped
+                            // before that manager is terminated.
+                            this.notifier.Stop();
+                        }
+                    }
+                    finally
+                    {
+                        if (this.agentManager != null)
+                        {
+                            this.agentManager.Terminate(this);
+                            this.agentManager.Stop();
+                            // Blocks with no timeout until the manager sets TerminateEvent; if it is never
+                            // set, OnStop does not return.
+                            this.agentManager.TerminateEvent.WaitOne();
+                        }
+                    }
                 }
 
                 PppLogger.EventLog.TraceInformation(Properties.ServiceResources.IDS_Event_ServiceStopped);
