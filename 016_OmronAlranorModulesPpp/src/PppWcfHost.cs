@@ -169,36 +169,41 @@ namespace Omron.Alranor.Modules.Ppp
                     new ErrorInformation(1, 0x1002, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_Argument)
                     );
             }
+            MessageAsyncResult res;
             lock (agent)
             {
                 // オブジェクトに指示を発行する
-                MessageAsyncResult res = new MessageAsyncResult(null, null);
-                // The result is attached before the status check, so it is cleared again on every
-                // exit path.
-                agent.ConnectAsyncResult = res;
+                res = new MessageAsyncResult(null, null);
                 // Only an Idle agent (the one state that handles a connect) may connect; any other status fails with code 0x201.
+                // The result is attached after this check, so a refused call never replaces a pending Connect's result.
                 if (agent.Status != PppAgentStatus.Idle)
                 {
-                    agent.ConnectAsyncResult = null;
                     // RAS接続中の場合は、要求を拒絶して、接続中はエラーとして返す
                     throw new FaultException<ErrorInformation>(
                         new ErrorInformation(1, 0x201, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_CommandCannotExecute)
                         );
                 }
+                agent.ConnectAsyncResult = res;
                 agent.PostMessage(new ApiRasConnectMessage(res));
+            }
 
-                // The call blocks, while still holding the agent lock, until the agent signals the
-                // result, with no timeout.
-                res.AsyncWaitHandle.WaitOne();
-                if (res.Result != MessageResult.Success)
+            // The call blocks, without holding the agent lock, until the agent signals the
+            // result, with no timeout.
+            res.AsyncWaitHandle.WaitOne();
+            lock (agent)
+            {
+                // Cleared only while it is still this call's result.
+                if (agent.ConnectAsyncResult == res)
                 {
                     agent.ConnectAsyncResult = null;
+                }
+                if (res.Result != MessageResult.Success)
+                {
                     // エラー発生時は、エラー情報を取得し、
                     throw new FaultException<ErrorInformation>(agent.Error.ErrorInfo);
                 }
                 else
                 {
-                    agent.ConnectAsyncResult = null;
                     // 正常に処理が終了した場合は、そのまま処理を終了 = 戻り値なし
                 }
             }

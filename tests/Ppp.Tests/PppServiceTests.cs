@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.ServiceModel;
 using Omron.Alranor.Modules.Ppp;
+using Omron.Alranor.Modules.ServiceFrameworks;
 using Xunit;
 
 namespace Ppp.Tests
@@ -140,6 +142,15 @@ namespace Ppp.Tests
             // Error 633: the agent disables the device, re-enables it and dials again.
             Assert.Equal(new[] { Negotiate, (int)PppAgentStatus.Disconnected }, Changes(2));
             Assert.False(connect.IsCompleted);
+            // Meanwhile the host answers queries on the agent, and refuses a second Connect
+            // without losing the pending one.
+            var setting = new PppWcfSetting();
+            IPppWcfHost host = WcfSetting.Open(() => new ChannelFactory<IPppWcfHost>(setting.GetBinding(),
+                new EndpointAddress(setting.GetAddress(((IWcfSetting)setting).EndPoint))).CreateChannel(), setting.OpenTimeout);
+            PppLab.Bounded(15000, () => host.GetAgentInformation(PppLab.AgentName));
+            PppLab.Bounded(15000, () => Assert.Equal(0x201u,
+                Assert.Throws<FaultException<ErrorInformation>>(() => host.Connect(PppLab.AgentName)).Detail.DetailCode));
+            ((IClientChannel)host).Abort();
             mLab.Plug();
             Assert.True(connect.Wait(60000), "Connect did not return");
             agent.Refresh();
