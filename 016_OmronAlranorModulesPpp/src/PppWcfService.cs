@@ -101,6 +101,8 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
+                if (servicehost != null) servicehost.Abort();
+                if (subscriptionhost != null) subscriptionhost.Abort();
                 throw new PppException(ErrorCode.Critical, 0x302, Resources.IDS_E_WcfServiceErrorr, exception);
             }
         }
