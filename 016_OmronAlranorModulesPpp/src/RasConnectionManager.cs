@@ -55,12 +55,12 @@ namespace Omron.Alranor.Modules.Ppp
                             IUsbDevice dev = PppDeviceManager.GetDevice(stat.Key);
                             if (dev != null)
                             {
-                                group.HardwareKeys.Add(stat.Key);
                                 IProduct product = dev.GetProduct();
                                 if (product != null)
                                 {
                                     if (con.Group == settings.Devices.GetGroupName(product.Name))
                                     {
+                                        group.HardwareKeys.Add(stat.Key);
                                         String comportStr = String.Empty;
                                         // The device name is removed from the display name and the
                                         // remaining digits are kept; no digits count as 1. A
