@@ -87,7 +87,13 @@ namespace Omron.Alranor.Modules.Ppp
 
             if ( this.timer != null )
             {
-                this.timer.Dispose();
+                using ( ManualResetEvent done = new ManualResetEvent( false ) )
+                {
+                    if ( this.timer.Dispose( done ) )
+                    {
+                        done.WaitOne();
+                    }
+                }
                 this.timer = null;
             } 
 
@@ -275,11 +281,13 @@ namespace Omron.Alranor.Modules.Ppp
                 info.Arguments = arg;
                 PppLogger.IPRouting.Trace( info.FileName + " " + info.Arguments );
                 // 外部アプリケーションの起動
-                Process process = Process.Start( info );
-                // タイムアウト
-                if ( !process.WaitForExit( 1000 ) )
+                using ( Process process = Process.Start( info ) )
                 {
-                    PppLogger.IPRouting.TraceWarning( "ExecuteRouteCommand : route.exe failed." );
+                    // タイムアウト
+                    if ( !process.WaitForExit( 1000 ) )
+                    {
+                        PppLogger.IPRouting.TraceWarning( "ExecuteRouteCommand : route.exe failed." );
+                    }
                 }
             }
             catch ( Exception e )
