@@ -639,6 +639,7 @@ namespace Omron.Alranor.Modules.Ppp
 
                     // Try to get the processor architecture to determine if current process is 32-bit
                     var processorArchitecture = archSection.GetValue("PROCESSOR_ARCHITECTURE") as string;
+                    archSection.Close();
                     // The comparison is case-insensitive. A missing environment key or value
                     // throws here, and callers catch that as a failed open.
                     if (processorArchitecture.ToLowerInvariant() != "x86" && IntPtr.Size == 4)
