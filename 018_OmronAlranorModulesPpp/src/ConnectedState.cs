@@ -179,9 +179,9 @@ namespace Omron.Alranor.Modules.Ppp
                 }
                 catch (PppException exception)
                 {
-                    // If the redial throws, Error is set but the state stays Negotiate with no
-                    // dial in progress.
+                    // If the redial throws, Error is set and the agent falls back to Idle.
                     this.context.Error = exception;
+                    this.context.MoveNextState(typeof(IdleState).Name);
                 }
                 catch (Exception exception)
                 {
