@@ -191,12 +191,9 @@ namespace Omron.Alranor.Modules.Ppp
         /// <remarks>【注意事項】なし</remarks>
         public void Dispose()
         {
-            // Same path as Disconnect, but the lock is held for the whole wait; the worker thread
-            // also takes this lock, so both can block each other here.
-            lock (syncObject)
-            {
-                Disconnect();
-            }
+            // Same path as Disconnect; the lock is not held for the wait, because the worker
+            // thread takes this lock while it stops.
+            Disconnect();
         }
         
         /// <summary>
@@ -209,18 +206,18 @@ namespace Omron.Alranor.Modules.Ppp
         /// </remarks>
         public void Connect()
         {
+            // A running worker is stopped first, so there is never more than one dial thread
+            // and one RAS handle per instance.
+            if (mainThread != null)
+            {
+                PppLogger.RasTrace.Trace("RasConnection : Thread alived.");
+                Disconnect();
+            }
+
             lock (syncObject)
             {
                 PppLogger.RasTrace.Trace("RasConnection : AsyncConnecting.");
                 error = null;
-
-                // A running worker is stopped first, so there is never more than one dial thread
-                // and one RAS handle per instance.
-                if (mainThread != null)
-                {
-                    PppLogger.RasTrace.Trace("RasConnection : Thread alived.");
-                    Disconnect();
-                }
 
                 // Both events are auto-reset and may still be signalled from the previous run;
                 // clearing them keeps a stale signal from ending the new thread straight away.
@@ -515,7 +512,7 @@ namespace Omron.Alranor.Modules.Ppp
 
                     rasFailedCallback(rasCallbackArgs);
                 }
-                else if (rasState == RasAPI.RASCONNSTATE.RASCS_Connected && rasNegotiateCallback != null)
+                else if (rasState == RasAPI.RASCONNSTATE.RASCS_Connected)
                 {
                     try
                     {
