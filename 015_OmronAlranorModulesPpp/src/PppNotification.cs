@@ -165,11 +165,11 @@ namespace Omron.Alranor.Modules.Ppp
         {
             try
             {
+                // isStart is cleared whether or not a handler is attached, so a later Subscribe
+                // reconnects.
+                isStart = false;
                 if (Faulted != null)
                 {
-                    // isStart is cleared only when a handler is attached; with no subscriber the
-                    // flag stays set and Subscribe will not reconnect.
-                    isStart = false;
                     // Raised on the channel's thread with the channel as sender, not a
                     // PppNotification instance.
                     Faulted(sender, args);
@@ -194,11 +194,10 @@ namespace Omron.Alranor.Modules.Ppp
         {
             try
             {
+                // Same rule as for faults.
+                isStart = false;
                 if (Closed != null)
                 {
-                    // Same rule as for faults: without a Closed handler the started flag is left
-                    // set.
-                    isStart = false;
                     Closed(sender, args);
                 }
             }
@@ -230,20 +229,17 @@ namespace Omron.Alranor.Modules.Ppp
             {
                 try
                 {
-                    // Exceptions thrown by subscriber handlers are wrapped as error 771 and
-                    // surface on the callback thread.
-                    if (StatusChange != null)
+                    EventHandler<PppEventArgs> handler = StatusChange;
+                    if (handler != null)
                     {
-                        StatusChange(this, args);
+                        handler(this, args);
                     }
                 }
                 catch (Exception ex)
                 {
-                    throw new PppException(
-                    1u,
-                    771u,
-                    Resources.IDS_E_SubscriptionServiceError,
-                    ex);
+                    // A handler's exception is traced and not thrown back into the WCF callback
+                    // dispatch, so the channel stays usable.
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
                 }
             }
         }

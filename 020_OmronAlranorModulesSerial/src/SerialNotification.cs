@@ -24,16 +24,17 @@ namespace Omron.Alranor.Modules.Serial
                 {
                     // This is the static event of the outer class, so every subscriber in the
                     // process gets every status change.
-                    if (StatusChange != null)
+                    EventHandler<SerialEventArgs> handler = StatusChange;
+                    if (handler != null)
                     {
-                        StatusChange(this, args);
+                        handler(this, args);
                     }
                 }
                 catch (Exception exception)
                 {
-                    // A handler's exception is wrapped and thrown back into the WCF callback
-                    // dispatch.
-                    throw new SerialException(0, 771, Properties.Resources.IDS_E_SubscriptionServiceError, exception);
+                    // A handler's exception is traced and not thrown back into the WCF callback
+                    // dispatch, so the channel stays usable.
+                    System.Diagnostics.Trace.TraceError(exception.ToString());
                 }
             }
 
@@ -165,12 +166,12 @@ namespace Omron.Alranor.Modules.Serial
         {
             try
             {
-                // isStart is cleared only when a handler is attached, so with no listeners a
-                // faulted channel still counts as started and Subscribe does nothing.
+                // isStart is cleared whether or not a handler is attached, so a later Subscribe
+                // rebuilds the faulted channel.
+                isStart = false;
+
                 if (Faulted != null)
                 {
-                    isStart = false;
-
                     Faulted(sender, args);
                 }
             }
@@ -187,10 +188,10 @@ namespace Omron.Alranor.Modules.Serial
         {
             try
             {
+                isStart = false;
+
                 if (Closed != null)
                 {
-                    isStart = false;
-
                     Closed(sender, args);
                 }
             }
