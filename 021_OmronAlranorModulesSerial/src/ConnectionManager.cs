@@ -61,10 +61,8 @@ namespace Omron.Alranor.Modules.Serial
                             Device.IUsbDevice device = Device.SerialDeviceManager.GetDevice(ds.Key, Device.Scope.Network);
                             if (device != null)
                             {
-                                // Every connected device is added to every group, whatever its
-                                // product group; only the target choice is restricted to matching
-                                // products.
-                                group.HardwareKeys.Add(ds.Key);
+                                // A connected device is added only to the group matching its
+                                // product, and the target is chosen among those devices.
 
                                 // ターゲットデバイスを設定
                                 Device.IProduct product = device.GetProduct();
@@ -72,6 +70,8 @@ namespace Omron.Alranor.Modules.Serial
                                 {
                                     if (connection.Group == settings.Devices.GetGroupName(product.Name))
                                     {
+                                        group.HardwareKeys.Add(ds.Key);
+
                                         // The port name is expected as "COM" plus a number; a name
                                         // without that form makes Int16.Parse throw and ends the
                                         // whole initialization.
@@ -197,8 +197,7 @@ namespace Omron.Alranor.Modules.Serial
                 foreach (System.Collections.Generic.KeyValuePair<string, ConnectionGroup> cg in List)
                 {
                     ConnectionGroup group = cg.Value;
-                    // The key is removed from every group holding it, since Initialize may have
-                    // added it to several.
+                    // The key is removed from every group holding it.
                     if (group.HardwareKeys.Contains(hardwareKey))
                     {
                         group.HardwareKeys.Remove(hardwareKey);
