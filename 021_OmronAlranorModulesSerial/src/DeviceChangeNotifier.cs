@@ -35,6 +35,7 @@ namespace Omron.Alranor.Modules.Serial
 
         // uninstall device list. It is possible to reconnect after aspect rotation.
         private readonly List<string> listUninstall = new List<string>();
+        private readonly object syncRoot = new object();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DeviceChangeNotifier"/> class.
@@ -145,8 +146,11 @@ namespace Omron.Alranor.Modules.Serial
         public void Resume()
         {
             // Takes a new snapshot and reports every device again, as at startup.
-            old = SerialDeviceManager.GetDeviceStatusWithRepair();
-            PreInstall();
+            lock (syncRoot)
+            {
+                old = SerialDeviceManager.GetDeviceStatusWithRepair();
+                PreInstall();
+            }
         }
 
         public void Suspend()
@@ -162,7 +166,10 @@ namespace Omron.Alranor.Modules.Serial
             var waitHandles = new WaitHandle[] { notifyDevEnable, notifyDevDisable };
             // Announces the devices already present before waiting, so agents learn of them
             // without a change event.
-            PreInstall();
+            lock (syncRoot)
+            {
+                PreInstall();
+            }
 
             Logger.DeviceNotifyTrace.TraceInformation("Wait USB connect/disconnect Event.");
             while (threading)
@@ -182,6 +189,8 @@ namespace Omron.Alranor.Modules.Serial
                 }
 
                 Logger.DeviceNotifyTrace.TraceInformation(ServiceResources.IDS_Event_DeviceChangeNotifier_DeviceChange);
+                lock (syncRoot)
+                {
                 // On a device read error this returns old itself, so the comparison finds no
                 // change.
                 current = GetDeviceStatus();
@@ -193,7 +202,10 @@ namespace Omron.Alranor.Modules.Serial
                     {
                         // New device keys. A key seen uninstalled earlier gets only Connected, not
                         // a second Installed.
-                        ConnectionManager.Increment(info.Key);
+                        if (info.Value)
+                        {
+                            ConnectionManager.Increment(info.Key);
+                        }
                         if (listUninstall.Contains(info.Key))
                         {
                             Logger.DeviceNotifyTrace.TraceInformation("Reinstalled : " + info.Key);
@@ -206,7 +218,10 @@ namespace Omron.Alranor.Modules.Serial
                             // send the event of new installed SerialAgent.
                             manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceInstalled, info.Key));
                         }
-                        manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceConnected, info.Key));
+                        if (info.Value)
+                        {
+                            manager.PostMessage(new UsbDeviceChangeMessage(UsbEventType.DeviceConnected, info.Key));
+                        }
                     }
 
                     // When it's uninstalled, it's uninstalled except when it reconnects after plug aspect rotation. The uninstall event is sent in this case.
@@ -251,6 +266,7 @@ namespace Omron.Alranor.Modules.Serial
                         (uint)SerialErrorCode.SID2_0401_FEINT_DEVICE_CHANGE_NOTIFIER_RUNTIME_ERROR,
                         Resources.IDS_E_DeviceChangeNotifierRunning,
                         e);
+                }
                 }
             }
         }
