@@ -58,14 +58,28 @@ namespace Omron.Alranor.Modules.Serial
 				if (this.servicehost != null && this.servicehost.State != CommunicationState.Closed)
 				{
 					Logger.WcfTrace.Trace("WcfHost ServiceHost Stoping.");
-					this.servicehost.Close();
+					if (this.servicehost.State == CommunicationState.Faulted)
+					{
+						this.servicehost.Abort();
+					}
+					else
+					{
+						this.servicehost.Close();
+					}
 					this.servicehost = null;
 					Logger.WcfTrace.Trace("WcfHost ServiceHost Stoped.");
 				}
 				if (this.subscriptionhost != null && this.subscriptionhost.State != CommunicationState.Closed)
 				{
 					Logger.WcfTrace.Trace("WcfHost SubscriptionHost Stoping.");
-					this.subscriptionhost.Close();
+					if (this.subscriptionhost.State == CommunicationState.Faulted)
+					{
+						this.subscriptionhost.Abort();
+					}
+					else
+					{
+						this.subscriptionhost.Close();
+					}
 					this.subscriptionhost = null;
 					Logger.WcfTrace.Trace("WcfHost SubscriptionHost Stoped.");
 				}
