@@ -221,7 +221,10 @@ namespace Omron.Alranor.Modules.Serial
                     }
 
                     // デバイス抜き差し通知を停止
-                    notifier.Suspend();
+                    if (null != notifier)
+                    {
+                        notifier.Suspend();
+                    }
                     Logger.EventLogTrace.TraceInformation(Msg.IDS_Event_ServiceStopped);
                     break;
 
@@ -230,7 +233,10 @@ namespace Omron.Alranor.Modules.Serial
                     Logger.EventLogTrace.TraceInformation(Msg.IDS_Event_ResumeSuspend);
 
                     // デバイス抜き差し通知を再開
-                    notifier.Resume();
+                    if (null != notifier)
+                    {
+                        notifier.Resume();
+                    }
 
                     // エージェント管理へ復帰通知
                     if (null != agentManager)
