@@ -158,7 +158,7 @@ namespace Omron.Alranor.Modules.Serial
             Logger.ProtocolTrace.Trace("[Toolbus]  Response ProtocolType...");
             Dump(buffer, ToolbusFormat.ProtocolTypePosition, ToolbusFormat.ProtocolTypeSize);
 
-            if (false == protocol.Protocols.ContainsKey(buffer[ToolbusFormat.ProtocolTypePosition]))
+            if (false == protocol.Protocols.ContainsKey(BitConverter.ToUInt16(buffer, ToolbusFormat.ProtocolTypePosition)))
             {
                 /* 不正データ */
                 throw new SerialFormatException(FormatError.Logical, "Invalid the ProtocolType!");
