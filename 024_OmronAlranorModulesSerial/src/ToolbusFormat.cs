@@ -128,10 +128,11 @@ namespace Omron.Alranor.Modules.Serial
             this.Data = new byte[length - ProtocolTypeSize - sizeof(ushort)];
             System.Buffer.BlockCopy(bytes, (int)(ToolbusFormat.HeaderCodeSize + ToolbusFormat.LengthSize + ToolbusFormat.ProtocolTypeSize), this.Data, 0, this.Data.Length);
 
-            // TotalLength depends on Data and HeaderCode, so both must already be set here.
-            this.Sum = CalcSum(bytes, 0, this.TotalLength - sizeof(ushort));
+            // The packet size comes from the length field, which was checked against the buffer above.
+            int totalLength = ToolbusFormat.HeaderCodeSize + ToolbusFormat.LengthSize + length;
+            this.Sum = CalcSum(bytes, 0, totalLength - sizeof(ushort));
 
-            ushort checksum = BitConverter.ToUInt16(Reverse(bytes, this.TotalLength - sizeof(ushort), sizeof(ushort)), 0);
+            ushort checksum = BitConverter.ToUInt16(Reverse(bytes, totalLength - sizeof(ushort), sizeof(ushort)), 0);
             if (this.Sum != checksum)
             {
                 throw new SerialFormatException(FormatError.CheckSum, "Invalid the CheckSum!");
