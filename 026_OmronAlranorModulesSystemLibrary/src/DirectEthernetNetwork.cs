@@ -27,19 +27,26 @@ namespace Omron.Alranor.Modules.SystemLibrary
         /// <paramref name="info"/> is <see langword="null"/>.</exception>
         public DirectEthernetNetwork(Omron.Alranor.Modules.AutoIP.AutoIpInfo info)
             : base(
-            info.IPAddress,
+            CheckInfo(info).IPAddress,
             info.SubnetMask,
             info.AdapterName,
             info.AdapterDescription,
             info.AdapterId)
         {
-            // This check runs only after the base constructor has already read info's members, so
-            // a null info fails there first.
+            // info is already checked for null by CheckInfo before the base constructor reads its
+            // members.
             if (info == null)
                 throw new ArgumentNullException("info");
 
             SysLibTrace.Trace(string.Format("DirectEthernetNetwork({0})", info));
             this.mAgentInfo = info;
+        }
+
+        private static AutoIpInfo CheckInfo(AutoIpInfo info)
+        {
+            if (info == null)
+                throw new ArgumentNullException("info");
+            return info;
         }
 
         #endregion
