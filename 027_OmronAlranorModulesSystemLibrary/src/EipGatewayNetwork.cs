@@ -322,13 +322,12 @@ namespace Omron.Alranor.Modules.SystemLibrary
 			{
 				SysLibTrace.TraceError(ex.Message);
 				async.OnError(ex);
-				// The handler field is read twice, once for the null test and once for the call. A
-				// concurrent unsubscribe between the two reads could leave it null.
-				if (mDiscoveryFinished != null)
+				DiscoveryEventHandler handler = mDiscoveryFinished;
+				if (handler != null)
 				{
 					// DiscoveryFinished is raised on every exit path, on failure as well as on
 					// success, so listeners can rely on exactly one notification per discovery.
-					mDiscoveryFinished(this, new DiscoveryEventArgs(async));
+					handler(this, new DiscoveryEventArgs(async));
 				}
 				return;
 			}
@@ -343,12 +342,13 @@ namespace Omron.Alranor.Modules.SystemLibrary
 
 					nodes.Add(node);
 
-					if (mNodeFound != null)
+					NodeEventHandler nodeFound = mNodeFound;
+					if (nodeFound != null)
 					{
 						// NodeFound is raised once per node, after it is added, and carries the
 						// caller's AsyncState. A handler that throws is treated like a conversion
 						// error and ends the discovery.
-						mNodeFound(this, new NodeEventArgs(node, async.AsyncState));
+						nodeFound(this, new NodeEventArgs(node, async.AsyncState));
 					}
 				}
 				catch (Exception ex)
@@ -357,9 +357,10 @@ namespace Omron.Alranor.Modules.SystemLibrary
 					// The first failing node stops the discovery. Nodes already reported through
 					// NodeFound stay reported.
 					async.OnError(ex);
-					if (mDiscoveryFinished != null)
+					DiscoveryEventHandler handler = mDiscoveryFinished;
+					if (handler != null)
 					{
-						mDiscoveryFinished(this, new DiscoveryEventArgs(async));
+						handler(this, new DiscoveryEventArgs(async));
 					}
 					return;
 				}
@@ -368,9 +369,10 @@ namespace Omron.Alranor.Modules.SystemLibrary
 			// completed
 			async.OnCompleted();
 
-			if (mDiscoveryFinished != null)
+			DiscoveryEventHandler discoveryFinished = mDiscoveryFinished;
+			if (discoveryFinished != null)
 			{
-				mDiscoveryFinished(this, new DiscoveryEventArgs(async));
+				discoveryFinished(this, new DiscoveryEventArgs(async));
 			}
 		}
 
