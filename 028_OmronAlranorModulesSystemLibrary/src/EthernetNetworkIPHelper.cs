@@ -47,6 +47,10 @@ namespace Omron.Alranor.Modules.SystemLibrary
             uint iSrc = 0;
             if (dst != null)
             {
+                if (dst.AddressFamily != AddressFamily.InterNetwork)
+                {
+                    throw new UnexpectedRouteException(RouteError.RouteInformationRetrievalFailed);
+                }
                 iDst = (uint)dst.Address;
             }
 
@@ -79,6 +83,10 @@ namespace Omron.Alranor.Modules.SystemLibrary
             uint iDst = 0; 
             if (dst != null)
             {
+                if (dst.AddressFamily != AddressFamily.InterNetwork)
+                {
+                    throw new UnexpectedRouteException(RouteError.RouteInformationRetrievalFailed);
+                }
                 iDst = (uint)dst.Address;
             }
 
@@ -102,11 +110,11 @@ namespace Omron.Alranor.Modules.SystemLibrary
             SOCKADDR_IN bestSrcAddress = new SOCKADDR_IN();
 
             // Destination address
-            uint iSrc = 0;
+            uint[] iSrc = new uint[2];
             // The LUID is passed as 0 and the interface index is set, so the API chooses by index;
             // a source address of 0 lets it pick the source.
             retVal = GetBestRoute2(
-                  ref iSrc
+                  ref iSrc[0]
                 , loopbackInterface
                 , 0
                 , ref destAddress
