@@ -140,6 +140,7 @@ namespace Omron.Alranor.Modules.SystemLibrary
         #region Variables
         private IConnection connection;
         private SerialAgent mAgent;
+        private readonly object discoverLock = new object();
         #endregion
 
         #region Constructors
@@ -372,20 +373,18 @@ namespace Omron.Alranor.Modules.SystemLibrary
                     {
                         INode node = this.DiscoverNode(timeout);
 
-                        if (this.NodeFound != null)
+                        NodeEventHandler nodeFound = this.NodeFound;
+                        if (nodeFound != null)
                         {
                             SysLibTrace.TraceInformation(string.Format("Found node {0}", DumpNode(node)));
 
                             // Now raise the event that we found a node.
-                            this.NodeFound(this, new NodeEventArgs(node, async.AsyncState));
+                            nodeFound(this, new NodeEventArgs(node, async.AsyncState));
                         }
 
                         async.OnCompleted();
 
-                        if (this.DiscoveryFinished != null)
-                        {
-                            this.DiscoveryFinished(this, new DiscoveryEventArgs(async));
-                        }
+                        this.RaiseDiscoveryFinished(async);
                     }
                     catch(Exception ex)
                     {
@@ -404,9 +403,22 @@ namespace Omron.Alranor.Modules.SystemLibrary
                 SysLibTrace.TraceError(e.Message);
                 async.OnError(e);
 
-                if (this.DiscoveryFinished != null)
+                this.RaiseDiscoveryFinished(async);
+            }
+        }
+
+        private void RaiseDiscoveryFinished(DiscoveryAsyncResult async)
+        {
+            DiscoveryEventHandler handler = this.DiscoveryFinished;
+            if (handler != null)
+            {
+                try
                 {
-                    this.DiscoveryFinished(this, new DiscoveryEventArgs(async));
+                    handler(this, new DiscoveryEventArgs(async));
+                }
+                catch (Exception e)
+                {
+                    SysLibTrace.TraceError(e.Message);
                 }
             }
         }
@@ -540,6 +552,7 @@ namespace Omron.Alranor.Modules.SystemLibrary
 
             INode node = null;
 
+            lock (this.discoverLock)
             try
             {
                 this.Connect(timeout);

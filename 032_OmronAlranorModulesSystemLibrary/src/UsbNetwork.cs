@@ -235,17 +235,17 @@ namespace Omron.Alranor.Modules.SystemLibrary
                         // the PPP guest ip address may not be active longer and we will get a WSAAddreatNotAvail error.
                         var node = networkWho.DiscoverSingleNode(timeoutms, mAgent.HostIPAddress, cUsbFinsPort);
 
-                        if (node != null && NodeFound != null)
+                        NodeEventHandler nodeFound = NodeFound;
+                        if (node != null && nodeFound != null)
                         {
                             SysLibTrace.TraceInformation(string.Format("Found node {0}", DumpNode(node)));
 
-                            NodeFound(this, new NodeEventArgs(node, async.AsyncState));
+                            nodeFound(this, new NodeEventArgs(node, async.AsyncState));
                         }
 
                         async.OnCompleted();
 
-                        if (DiscoveryFinished != null)
-                            DiscoveryFinished(this, new DiscoveryEventArgs(async));
+                        RaiseDiscoveryFinished(async);
                     }
                     catch (Exception ex)
                     {
@@ -263,8 +263,23 @@ namespace Omron.Alranor.Modules.SystemLibrary
                 SysLibTrace.TraceError(ex.Message);
                 async.OnError(ex);
 
-                if (DiscoveryFinished != null)
-                    DiscoveryFinished(this, new DiscoveryEventArgs(async));
+                RaiseDiscoveryFinished(async);
+            }
+        }
+
+        private void RaiseDiscoveryFinished(DiscoveryAsyncResult async)
+        {
+            DiscoveryEventHandler handler = DiscoveryFinished;
+            if (handler != null)
+            {
+                try
+                {
+                    handler(this, new DiscoveryEventArgs(async));
+                }
+                catch (Exception ex)
+                {
+                    SysLibTrace.TraceError(ex.Message);
+                }
             }
         }
 
