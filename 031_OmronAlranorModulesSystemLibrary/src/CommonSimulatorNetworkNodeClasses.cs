@@ -357,12 +357,13 @@ namespace Omron.Alranor.Modules.SystemLibrary
                     // The handler is checked for each device, so a node is only built and traced
                     // while someone is subscribed. Devices enumerated with no subscriber are
                     // dropped.
-                    if (NodeFound != null)
+                    NodeEventHandler nodeFound = NodeFound;
+                    if (nodeFound != null)
                     {
                         INode dumm = new SimulatorDevice(info);
                         // The caller's state object from StartDiscovery travels with every found
                         // node through AsyncState.
-                        NodeFound(this, new NodeEventArgs( dumm, async.AsyncState));
+                        nodeFound(this, new NodeEventArgs( dumm, async.AsyncState));
                         SysLibTrace.TraceInformation(String.Format("Found node {0}", DumpNode(dumm)));
                     }
                 }
@@ -373,9 +374,10 @@ namespace Omron.Alranor.Modules.SystemLibrary
             // Completion is signalled before DiscoveryFinished is raised, so anyone waiting on the
             // result is released first. Finished handlers then see a result that is already
             // complete.
-            if (DiscoveryFinished != null)
+            DiscoveryEventHandler discoveryFinished = DiscoveryFinished;
+            if (discoveryFinished != null)
             {
-                DiscoveryFinished(this, new DiscoveryEventArgs(async));
+                discoveryFinished(this, new DiscoveryEventArgs(async));
                 SysLibTrace.TraceInformation(String.Format("Finished {0}", async.Result));
             }
         }
