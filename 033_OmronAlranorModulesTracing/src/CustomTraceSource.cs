@@ -239,7 +239,10 @@ namespace Omron.Alranor.Modules.Tracing
                 return;
             }
 
-            LoadListenersConfig(regKey);
+            using (regKey)
+            {
+                LoadListenersConfig(regKey);
+            }
         }
         #endregion
 
@@ -267,6 +270,7 @@ namespace Omron.Alranor.Modules.Tracing
 
             // Each subkey under "listeners" describes one listener; they are loaded in the order
             // the registry returns the names.
+            using (regKeyListeners)
             foreach (string subName in regKeyListeners.GetSubKeyNames())
             {
                 if (isEventLog)
@@ -284,7 +288,10 @@ namespace Omron.Alranor.Modules.Tracing
                     continue;
                 }
 
-                LoadSingleListenerConfig(regSubKey);
+                using (regSubKey)
+                {
+                    LoadSingleListenerConfig(regSubKey);
+                }
             }
         }
 
@@ -323,6 +330,7 @@ namespace Omron.Alranor.Modules.Tracing
                 TraceListener listener = (TraceListener)traceAssembly.CreateInstance(type, true,
                     System.Reflection.BindingFlags.CreateInstance, null, parameters, null, null);
                 Microsoft.Win32.RegistryKey regKeyAttributes = regKey.OpenSubKey("Attributes");
+                using (regKeyAttributes)
                 if (regKeyAttributes != null)
                 {
                     foreach (string name in regKeyAttributes.GetValueNames())
