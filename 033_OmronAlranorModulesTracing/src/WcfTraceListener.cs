@@ -134,8 +134,16 @@ namespace Omron.Alranor.Modules.Tracing
         {
             if (!mAttributesLoaded)
             {
-                LoadAttributes();
-                mAttributesLoaded = true;
+                try
+                {
+                    LoadAttributes();
+                    mAttributesLoaded = true;
+                }
+                catch
+                {
+                    mAttributesLoaded = false;
+                    return;
+                }
             }
             
             try
@@ -176,6 +184,7 @@ namespace Omron.Alranor.Modules.Tracing
                 }
                 catch
                 {
+                    ((IChannel)mProxy).Abort();
                     mProxy = null;
                 }
             }
@@ -184,17 +193,21 @@ namespace Omron.Alranor.Modules.Tracing
             // timeout can block the caller, under the static lock, until it connects.
             if ((mProxy == null) || (((IChannel)mProxy).State != CommunicationState.Opened))
             {
+                if (mProxy != null)
+                {
+                    ((IChannel)mProxy).Abort();
+                }
                 EndpointAddress endPoint = new EndpointAddress(mEndPoint);
                 mProxy = mFactory.CreateChannel(endPoint);
                 ((IChannel)mProxy).Open(TimeSpan.MaxValue);
-                ((IChannel)mProxy).Closed += new EventHandler(WcfTraceListener_Faulted);
+                ((IChannel)mProxy).Faulted += new EventHandler(WcfTraceListener_Faulted);
             }
 
             return mProxy;
         }
 
         /// <summary>
-        /// The Closed event is wired to this handler, so it aborts the channel and then closes it.
+        /// The Faulted event is wired to this handler, so it aborts the channel and then closes it.
         /// </summary>
         private void WcfTraceListener_Faulted(object sender, EventArgs e)
         {
