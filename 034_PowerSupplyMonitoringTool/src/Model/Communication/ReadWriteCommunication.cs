@@ -362,6 +362,10 @@ namespace Power_Supply_Monitoring_Tool.Model.Communication
                 // failure marker; a 10-byte reply yields a real 1-byte data part indistinguishable
                 // from the marker.
                 dataLength = _response.Length - HeaderLength - FunctionCodeLength;
+                if (dataLength <= 0)
+                {
+                    return new byte[1];
+                }
                 ret = new byte[dataLength];
                 Array.Copy(_response, HeaderLength + FunctionCodeLength, ret, 0, dataLength);
             }
@@ -455,8 +459,8 @@ namespace Power_Supply_Monitoring_Tool.Model.Communication
             {
                 Array.Reverse(_responseData);
             }
-            // Read as signed 32-bit, so a serial with the top bit set comes out negative.
-            long ret = BitConverter.ToInt32(_responseData, 0);
+            // Read as unsigned 32-bit.
+            long ret = BitConverter.ToUInt32(_responseData, 0);
 
             return ret;
         }
