@@ -102,6 +102,11 @@ namespace Power_Supply_Monitoring_Tool.Model
                     {
                         //ファイル保存周期を更新
                         _logSaveTime_ = _logSaveTime_.AddHours(_logSaveCycleHour_);
+                        // A deadline still behind (header failed at start, or a long pause) restarts from now.
+                        if (_logSaveTime_ <= DateTime.Now)
+                        {
+                            _logSaveTime_ = DateTime.Now.AddHours(_logSaveCycleHour_);
+                        }
                         ret = true;
                     }
                 }
