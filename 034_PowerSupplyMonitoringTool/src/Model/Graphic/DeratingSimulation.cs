@@ -387,13 +387,14 @@ namespace Power_Supply_Monitoring_Tool.Model.Graphic
             if (graphDisplayState != GraphDisplayState.IndicateGraph) { return guidMessage; }
 
 
-            // This reads the slot at _tempSetPosition_, which is the oldest sample and not the
-            // newest one used by TemperatureFluctuation.
-            if (_tempWork_[index][_tempSetPosition_] >= 70)
+            // This reads the newest sample, the same one used by TemperatureFluctuation.
+            int current = _tempSetPosition_ - 1;
+            if (current < 0) { current = 10; }
+            if (_tempWork_[index][current] >= 70)
             {
                 guidMessage = Properties.Resources.Temperature_Over70 + "\n";
             }
-            else if (_tempWork_[index][_tempSetPosition_] >= 60)
+            else if (_tempWork_[index][current] >= 60)
             {
                 guidMessage = Properties.Resources.Temperature_NoMargin + "\n";
             }
