@@ -22,6 +22,12 @@ namespace Psmt.Tests
         }
 
         [Fact]
+        public void GraphScalesAreReadBeforeLoggingStarts()
+        {
+            Assert.Equal(new[] { "18.0", "24.0", "30.0" }, GraphicService.GetYAxisScaleListForVoltageGraph());
+        }
+
+        [Fact]
         public void SavedProjectLoadsBackBehindItsPassword()
         {
             string file = Path.Combine(ServiceLab.TempFolder(), "plant.psm");

@@ -108,7 +108,7 @@ namespace Power_Supply_Monitoring_Tool.Model.Graphic
         public DeratingSimulation(List<DeviceType> types = null)
         {
             //初期化
-            _target_ = types;
+            _target_ = types ?? new List<DeviceType>();
             _isCommuError_ = new List<bool>();
             _derationgLoadFactor_ = new List<double>();
             _averageWork_ = new List<double[]>();

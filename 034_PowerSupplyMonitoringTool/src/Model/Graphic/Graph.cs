@@ -51,7 +51,10 @@ namespace Power_Supply_Monitoring_Tool.Model.Graphic
         public Graph(List<DeviceType> types = null)
         {
             _target_ = new List<DeviceType>();
-            _target_ = types;
+            if (types != null)
+            {
+                _target_ = types;
+            }
             _Counter_ = 0;          // 初期化
             _graphData_ = new List<List<LogDataForGraph>>();    //初期化
             _SetPosition_ = 0;      // 初期化
