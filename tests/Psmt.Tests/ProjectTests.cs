@@ -22,6 +22,14 @@ namespace Psmt.Tests
         }
 
         [Fact]
+        public void UnitAddedWhileAUnitIsSelectedKeepsItsName()
+        {
+            ProjectDataService.SelectedDeviceInGroup(0);
+            ProjectDataService.AddDevice();
+            Assert.Equal(new[] { "Group1", "PowerSupply1", "PowerSupply2", "Group2", "Group3" }, ProjectDataService.Tree.Select(t => t.name));
+        }
+
+        [Fact]
         public void GraphScalesAreReadBeforeLoggingStarts()
         {
             Assert.Equal(new[] { "18.0", "24.0", "30.0" }, GraphicService.GetYAxisScaleListForVoltageGraph());

@@ -277,7 +277,11 @@ namespace Power_Supply_Monitoring_Tool.Model.ProjectData
         {
             TreeInformation Info = new TreeInformation();
             Info.isParent = false;
+            int prevDeviceID = _selectedDeviceID_;
+            _selectedDeviceID_ = index;
             Info.name = DoubleCheckGropuDeviceName(_device_[index].data.name);
+            _selectedDeviceID_ = prevDeviceID;
+            _device_[index].data.name = Info.name;
             Info.isError = false;
 
             Info.state = CommunicationState.Normal;
