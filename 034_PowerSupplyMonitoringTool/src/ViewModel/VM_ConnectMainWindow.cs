@@ -477,7 +477,7 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
                     // _win_ is only set by a button click. This branch is only reached through
                     // Next after download, so it has been set by then.
                     _win_.Close();
-                    if (ConnectMainCloseEvent != null)
+                    if (ConnectMainCloseEvent != null && !_closeNotified_)
                     {
                         ConnectMainCloseEvent();
                     }
@@ -527,8 +527,8 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
         }
         /// <summary>
         /// The static handlers are cleared so that closed panel view models are not invoked by the
-        /// next wizard. ConnectMainCloseEvent is kept, so close may notify twice when downloadEnd
-        /// also raised it.
+        /// next wizard. ConnectMainCloseEvent is kept, and downloadEnd does not raise it again
+        /// once it has been raised here.
         /// </summary>
         public void Window_Closed(object sender, System.EventArgs args)
         {
@@ -539,6 +539,7 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
             CompleteWinInitEvent = null;
             ExecuteConnectEvent = null;
             ExecuteDownloadEvent = null;
+            _closeNotified_ = true;
             if (ConnectMainCloseEvent != null)
             {
                 ConnectMainCloseEvent();
@@ -620,6 +621,7 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
         private actionStatus _actionstat_;
         private bool isIPSettingOnly = false;
         private Window _win_;
+        private bool _closeNotified_ = false;
 
         private List<ConnectDispControlInfo> _cndispcontrol_;
         private List<ConnectDispButtonInfo> _cndispbutton_;
