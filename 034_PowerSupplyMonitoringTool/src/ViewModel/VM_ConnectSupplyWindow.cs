@@ -169,6 +169,10 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
             }
             else
             {
+                if (args.Error != null)
+                {
+                    isComError = 1;
+                }
                 if (isComError == 0)
                 {
                     Bar_IsIndeterminate = false;

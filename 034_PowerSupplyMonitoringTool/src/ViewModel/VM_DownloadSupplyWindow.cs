@@ -209,6 +209,10 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
             {
                 // Runs on the UI thread, so the bound properties and the message box can be used
                 // directly.
+                if (args.Error != null)
+                {
+                    isComError = true;
+                }
                 if (!isComError)    //Success
                 {
                     Bar_IsIndeterminate = false;
