@@ -17,8 +17,8 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
         }
 
         /// <summary>
-        /// Base window size at which displayRatio is 1.0. The ratio is only recomputed when the
-        /// size differs from this on both axes.
+        /// Base window size at which displayRatio is 1.0. The ratio is recomputed unless the size
+        /// equals this on both axes and the ratio is already 1.0.
         /// </summary>
         const double oriWidth = 822.0;
         const double oriHeight = 612.0;
@@ -180,7 +180,7 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
             double height = 1.0;
             if (e.WidthChanged || e.HeightChanged)
             {
-                if (oriWidth != e.NewSize.Width && oriHeight != e.NewSize.Height)
+                if (oriWidth != e.NewSize.Width || oriHeight != e.NewSize.Height || displayRatio != oriRatio)
                 {
                     var newWidth = e.NewSize.Width;
                     newHeight = e.NewSize.Height;
