@@ -308,7 +308,7 @@ namespace AutoIpConsole
             adapterTextBox.Text = string.Empty;
 
             NetworkAdapterInfo selected = (NetworkAdapterInfo)nicComboBox.SelectedItem;
-            // Failure safe: Fix #637366 20080620
+            // Failure safe.
             if (selected == null)
             {
                 targetNIC = null;
@@ -338,7 +338,7 @@ namespace AutoIpConsole
                 // If no such service exists, reading Status throws and control moves to the catch
                 // block.
                 SvcCtrl = new ServiceController("OMRON Ethernet Direct Connection Manager");
-                // 20090407 Waits until it reaches the requested status
+                // Waits until it reaches the requested status
                 if (SvcCtrl.Status == ServiceControllerStatus.StartPending)
                 {
                     // Pending transitions get up to one minute to finish, so the Stop and Start
@@ -349,7 +349,7 @@ namespace AutoIpConsole
                 {
                     SvcCtrl.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 1, 0));
                 }
-                // Lasts no matter what. #622819 20080330
+                // Lasts no matter what.
                 // to guarantee it does not double assign or double request of IP
                 // (Repeat Restart act causes hanging up).
                 SvcCtrl.Refresh();
@@ -361,7 +361,7 @@ namespace AutoIpConsole
                     SvcCtrl.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 1, 0));
                 }
 
-                // Delete ipsetting.ini and localsetting.ini, assigned an adapter before #12
+                // Delete the saved adapter settings (ipsetting.ini, localsetting.ini).
                 AutoIpSetting.ClearInterfaces();
 
                 // Write local directethernet setting.
@@ -372,7 +372,7 @@ namespace AutoIpConsole
                 // Nomination works only when nothing checked.
                 if (nicComboBox.Items.Count != 0 && targetNIC != null && !enabledCheckBox.Checked)
                 {
-                    // Active selected item with local scope. #622819 20080330
+                    // Active selected item with local scope.
                     AutoIpInterface nominated = new AutoIpInterface(targetNIC.Id);
                     // After directethernet.ini is removed, the nominated network is up and running.
                     nominated.Active = true;
