@@ -1,15 +1,7 @@
-using System.IO.Ports;
 using System.Threading;
 
 namespace Omron.Alranor.Modules.Serial
 {
-    /// <summary>
-    /// The serial port of a connection.
-    /// </summary>
-    internal class SerialComm : SerialPort
-    {
-    }
-
     public abstract partial class SerialConnectionBase
     {
         /// <summary>

@@ -19,7 +19,7 @@ namespace Omron.Alranor.Modules.Serial
 
         #region フィールド宣言
 
-        private readonly SerialComm port                = new SerialComm();
+        private readonly SerialPort port                = new SerialPort();
 
         private readonly SerialAsyncResults asyncs      = new SerialAsyncResults();
         
