@@ -96,9 +96,9 @@ namespace Omron.Alranor.Modules.SystemLibrary
             // here.
             destAddress.sin_family = AF_INET;
 
-            // Loopback interface index
-            uint loopbackInterface = 0;
-            int retVal = GetBestInterfaceEx(ref destAddress, out loopbackInterface);
+            // Index of the best interface toward the destination
+            uint bestInterfaceIndex = 0;
+            int retVal = GetBestInterfaceEx(ref destAddress, out bestInterfaceIndex);
             // Operation succeeded ?
             if (retVal != 0)
             {
@@ -109,13 +109,13 @@ namespace Omron.Alranor.Modules.SystemLibrary
             MIB_IPFORWARD_ROW2 bestRoute = new MIB_IPFORWARD_ROW2();
             SOCKADDR_IN bestSrcAddress = new SOCKADDR_IN();
 
-            // Destination address
-            uint[] iSrc = new uint[2];
+            // Interface LUID (64 bits)
+            uint[] interfaceLuid = new uint[2];
             // The LUID is passed as 0 and the interface index is set, so the API chooses by index;
             // a source address of 0 lets it pick the source.
             retVal = GetBestRoute2(
-                  ref iSrc[0]
-                , loopbackInterface
+                  ref interfaceLuid[0]
+                , bestInterfaceIndex
                 , 0
                 , ref destAddress
                 , 0
@@ -299,7 +299,7 @@ namespace Omron.Alranor.Modules.SystemLibrary
                 throw new SysLibException(
                       MainErrorCode.NetworkBrowser
                     , SubErrorCode.DiscoveryInitializeFault
-                    , 2
+                    , (int)EthernetNetworkError.Win32Error
                     , e.Message);
             }
 
