@@ -222,14 +222,14 @@ namespace Omron.Alranor.Modules.Ppp
                 {
                     // Thrown inside the try, but as a PppException it is not caught by the
                     // InvalidOperationException handler below.
-                    throw new PppException(1u, 2u, Resources.IDS_E_ServiceNotRunning);
+                    throw new PppException((uint)SubCode.Service, (uint)ServiceError.ServiceNotRunning, Resources.IDS_E_ServiceNotRunning);
                 }
             }
             catch (InvalidOperationException ex)
             {
                 // Error 1 means the service cannot be found; error 2 above means it is installed
                 // but not running.
-                throw new PppException(1u, 1u, Resources.IDS_E_ServiceNotFound, ex);
+                throw new PppException((uint)SubCode.Service, (uint)ServiceError.ServiceNotFound, Resources.IDS_E_ServiceNotFound, ex);
             }
             finally
             {
@@ -256,7 +256,7 @@ namespace Omron.Alranor.Modules.Ppp
             if (serverError != null)
             {
                 ((IClientChannel)proxy).Close();
-                throw new PppException(1u, 3u, Resources.IDS_E_ServiceNotWorking);
+                throw new PppException((uint)SubCode.Service, (uint)ServiceError.ServiceNotWorking, Resources.IDS_E_ServiceNotWorking);
             }
             else
             {
@@ -278,11 +278,11 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (CommunicationException commEx)
             {
-                throw new PppException(1u, 769u, Resources.IDS_E_WcfOpenError, commEx);
+                throw new PppException((uint)SubCode.Service, (uint)ServiceError.WcfOpen, Resources.IDS_E_WcfOpenError, commEx);
             }
             catch (System.TimeoutException timeEx)
             {
-                throw new PppException(1u, 769u, Resources.IDS_E_WcfOpenError, timeEx);
+                throw new PppException((uint)SubCode.Service, (uint)ServiceError.WcfOpen, Resources.IDS_E_WcfOpenError, timeEx);
             }
         }
 

@@ -110,8 +110,8 @@ namespace Omron.Alranor.Modules.Ppp
                 // Any failure, including one from opening the channel or the service call, is
                 // rethrown as subscription error 771 with the original as inner exception.
                 throw new PppException(
-                    1u,
-                    771u,
+                    (uint)SubCode.Service,
+                    (uint)ServiceError.SubscriptionService,
                     Resources.IDS_E_SubscriptionServiceError,
                     ex);
             }
@@ -145,8 +145,8 @@ namespace Omron.Alranor.Modules.Ppp
             catch (Exception ex)
             {
                 throw new PppException(
-                    1u,
-                    771u,
+                    (uint)SubCode.Service,
+                    (uint)ServiceError.SubscriptionService,
                     Resources.IDS_E_SubscriptionServiceError,
                     ex);
             }
@@ -178,8 +178,8 @@ namespace Omron.Alranor.Modules.Ppp
             catch (Exception ex)
             {
                 throw new PppException(
-                    1u,
-                    771u,
+                    (uint)SubCode.Service,
+                    (uint)ServiceError.SubscriptionService,
                     Resources.IDS_E_SubscriptionServiceError,
                     ex);
             }
@@ -204,8 +204,8 @@ namespace Omron.Alranor.Modules.Ppp
             catch (Exception ex)
             {
                 throw new PppException(
-                    1u,
-                    771u,
+                    (uint)SubCode.Service,
+                    (uint)ServiceError.SubscriptionService,
                     Resources.IDS_E_SubscriptionServiceError,
                     ex);
             }

@@ -145,8 +145,8 @@ namespace Omron.Alranor.Modules.Ppp
                 controller = new ServiceController("OMRON_UC_Manager", ".");
                 if (controller.Status != ServiceControllerStatus.Running)
                 {
-                    throw new PppException(1u,
-                        2u,
+                    throw new PppException((uint)SubCode.Service,
+                        (uint)ServiceError.ServiceNotRunning,
                         Resources.IDS_E_ServiceNotRunning);
                 }
             }
@@ -155,8 +155,8 @@ namespace Omron.Alranor.Modules.Ppp
                 // Reading Status on a service that is not installed throws
                 // InvalidOperationException, which is reported as code pair 1/1 with the inner
                 // exception kept.
-                throw new PppException(1u,
-                    1u,
+                throw new PppException((uint)SubCode.Service,
+                    (uint)ServiceError.ServiceNotFound,
                     Resources.IDS_E_ServiceNotFound, ex);
             }
             finally
@@ -204,15 +204,15 @@ namespace Omron.Alranor.Modules.Ppp
                 controller = new ServiceController("OMRON_UC_Manager", ".");
                 if (controller.Status != ServiceControllerStatus.Running)
                 {
-                    throw new PppException(1u,
-                        2u,
+                    throw new PppException((uint)SubCode.Service,
+                        (uint)ServiceError.ServiceNotRunning,
                         Resources.IDS_E_ServiceNotRunning);
                 }
             }
             catch (InvalidOperationException ex)
             {
-                throw new PppException(1u,
-                    1u,
+                throw new PppException((uint)SubCode.Service,
+                    (uint)ServiceError.ServiceNotFound,
                     Resources.IDS_E_ServiceNotFound, ex);
             }
             finally
@@ -242,8 +242,8 @@ namespace Omron.Alranor.Modules.Ppp
                 ((IClientChannel)channel).Close();
                 // The channel is closed before throwing, so a failed check leaves no open channel
                 // behind.
-                throw new PppException(1u,
-                    3u,
+                throw new PppException((uint)SubCode.Service,
+                    (uint)ServiceError.ServiceNotWorking,
                     Resources.IDS_E_ServiceNotWorking);
             }
             ((IClientChannel)channel).Close();
@@ -264,15 +264,15 @@ namespace Omron.Alranor.Modules.Ppp
             catch (CommunicationException ex)
             {
                 //通信エラーが発生
-                throw new PppException(1u,
-                    769u,
+                throw new PppException((uint)SubCode.Service,
+                    (uint)ServiceError.WcfOpen,
                     Resources.IDS_E_WcfOpenError, ex);
             }
             catch (System.TimeoutException ex)
             {
                 // タイムアウトエラーが発生
-                throw new PppException(1u,
-                    769u,
+                throw new PppException((uint)SubCode.Service,
+                    (uint)ServiceError.WcfOpen,
                     Resources.IDS_E_WcfOpenError, ex);
             }
         }

@@ -77,7 +77,7 @@ namespace Omron.Alranor.Modules.Ppp
             {
                 // The wrapped exception is constructed but neither thrown nor stored, so
                 // PppService.Error is left unchanged for these failures.
-                new PppException(1, 0x504, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerInstalled, e);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.AgentManagerInstalled, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerInstalled, e);
             }
         }
 
@@ -96,7 +96,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception e)
             {
-                new PppException(1, 0x505, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerReinstalled, e);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.AgentManagerReinstalled, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerReinstalled, e);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception e)
             {
-                new PppException(1, 0x506, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerUninstalled, e);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.AgentManagerUninstalled, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerUninstalled, e);
             }
         }
 
@@ -130,7 +130,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception e)
             {
-                new PppException(1, 0x507, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerConnected, e);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.AgentManagerConnected, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerConnected, e);
             }
         }
 
@@ -147,7 +147,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception e)
             {
-                new PppException(1, 0x508, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerDisconnected, e);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.AgentManagerDisconnected, Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentManagerDisconnected, e);
             }
         }
         #endregion
@@ -188,7 +188,7 @@ namespace Omron.Alranor.Modules.Ppp
                         String filename = Path.Combine(path, s.Assembly);
                         if(File.Exists(filename) == false)
                         {
-                            throw new PppException(1, 0x501, 
+                            throw new PppException(ErrorCode.Critical, (uint)ServiceError.AgentLiblaryNotFound, 
                                 Omron.Alranor.Modules.Ppp.Properties.Resources.IDS_E_AgentLiblaryNotFound + " (" + s.Assembly + ")"
                                 );
                         }

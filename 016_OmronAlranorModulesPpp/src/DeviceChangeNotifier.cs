@@ -94,7 +94,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
-                throw new PppException(ErrorCode.Critical, 0x402, Resources.IDS_E_DeviceChangeNotifierStart, exception);
+                throw new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierStart, Resources.IDS_E_DeviceChangeNotifierStart, exception);
             }
         }
 
@@ -116,7 +116,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
-                throw new PppException(ErrorCode.Critical, 0x403, Resources.IDS_E_DeviceChangeNotifierStop, exception);
+                throw new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierStop, Resources.IDS_E_DeviceChangeNotifierStop, exception);
             }
             if (notifyDevEnable != null)
             {
@@ -157,7 +157,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
-                throw new PppException(ErrorCode.Critical, 0x401, Resources.IDS_E_DeviceChangeNotifierInitialize, exception);
+                throw new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierInitialize, Resources.IDS_E_DeviceChangeNotifierInitialize, exception);
             }
             PppLogger.DeviceNotifyTrace.Trace("DeviceChangeNotifier Initialized.");
         }
@@ -190,7 +190,7 @@ namespace Omron.Alranor.Modules.Ppp
                     }
                     catch (Exception itemException)
                     {
-                        new PppException(ErrorCode.Critical, 0x404, Resources.IDS_E_DeviceChangeNotifierRunning, itemException);
+                        new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierRunnig, Resources.IDS_E_DeviceChangeNotifierRunning, itemException);
                         PppLogger.EventLog.TraceInformation("Check USB connection status error : " + item.Key + " : " + itemException.Message);
                     }
                 }
@@ -199,7 +199,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
-                new PppException(ErrorCode.Critical, 0x404, Resources.IDS_E_DeviceChangeNotifierRunning, exception);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierRunnig, Resources.IDS_E_DeviceChangeNotifierRunning, exception);
             }
 
             //以下、永久ループ。
@@ -317,7 +317,7 @@ namespace Omron.Alranor.Modules.Ppp
                 }
                 catch (Exception exception)
                 {
-                    new PppException(ErrorCode.Critical, 0x404, Resources.IDS_E_DeviceChangeNotifierRunning, exception);
+                    new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierRunnig, Resources.IDS_E_DeviceChangeNotifierRunning, exception);
                     PppLogger.EventLog.TraceInformation("Device change scan error : " + exception.Message);
                     prev = next;
                 }
@@ -417,7 +417,7 @@ namespace Omron.Alranor.Modules.Ppp
                     System.Threading.Thread.Sleep(1000);
                 }
             }
-            new PppException(ErrorCode.Critical, 0x405, Resources.IDS_E_DeviceChangeNotifierTimeout);
+            new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierTimeout, Resources.IDS_E_DeviceChangeNotifierTimeout);
             PppLogger.DeviceNotifyTrace.TraceInformation("WaitDeviceArrivaled end.");
             return false;
         }
@@ -448,7 +448,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
-                new PppException(ErrorCode.Critical, 0x406, "RasMan Service occured exception.", exception);
+                new PppException(ErrorCode.Critical, (uint)ServiceError.DeviceChangeNotifierRasCannotStarting, "RasMan Service occured exception.", exception);
             }
 
         }

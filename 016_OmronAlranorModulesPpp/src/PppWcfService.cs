@@ -73,7 +73,7 @@ namespace Omron.Alranor.Modules.Ppp
             }
             catch (Exception exception)
             {
-                throw new PppException(ErrorCode.Critical, 0x302, Resources.IDS_E_WcfServiceErrorr, exception);
+                throw new PppException(ErrorCode.Critical, (uint)ServiceError.WcfService, Resources.IDS_E_WcfServiceErrorr, exception);
             }
         }
  /// <summary>
@@ -103,7 +103,7 @@ namespace Omron.Alranor.Modules.Ppp
             {
                 if (servicehost != null) servicehost.Abort();
                 if (subscriptionhost != null) subscriptionhost.Abort();
-                throw new PppException(ErrorCode.Critical, 0x302, Resources.IDS_E_WcfServiceErrorr, exception);
+                throw new PppException(ErrorCode.Critical, (uint)ServiceError.WcfService, Resources.IDS_E_WcfServiceErrorr, exception);
             }
         }
     }
