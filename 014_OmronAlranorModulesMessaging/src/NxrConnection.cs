@@ -816,7 +816,7 @@ namespace Omron.Alranor.Modules.Messaging
         private void AgentOpen()
         {
             if (serialAgent == null)
-                throw new SerialException(1u, 8193u, Properties.Resources.ErrorNoneConnectableDevice);
+                throw new SerialException((uint)SubCode.Agent, (uint)StatusCode.NoneConnectableDevice, Properties.Resources.ErrorNoneConnectableDevice);
             if (serialAgent.IsOpen == false)
             {
                 serialAgent.Protocol = protocolName;
@@ -843,7 +843,7 @@ namespace Omron.Alranor.Modules.Messaging
         private IResponse AgentRequest(byte[] sdata, int timeout, NxrRequestType requestType)
         {
             if (serialAgent == null)
-                throw new SerialException(1u, 8193u, Properties.Resources.ErrorNoneConnectableDevice);
+                throw new SerialException((uint)SubCode.Agent, (uint)StatusCode.NoneConnectableDevice, Properties.Resources.ErrorNoneConnectableDevice);
 
             RequestData rd = new RequestData();
             rd.Buffer = (byte[])sdata.Clone();
