@@ -334,8 +334,7 @@ namespace Omron.Alranor.Modules.AutoIP
             // ポート番号のアダプタ配列を取得
             IP_ADAPTER_INDEX_MAP[] adapters = interfaceInfo.Adapter;
 
-            int nteContextint = 0;
-            IntPtr nteContext = new IntPtr(nteContextint);
+            IntPtr nteContext = IntPtr.Zero;
 
 
             for (int i = 0; i < adapters.Length; i++)
@@ -402,8 +401,7 @@ namespace Omron.Alranor.Modules.AutoIP
             /// </summary>
             public static void AddIPAddress(IPAddress address, IPAddress subnet, int index, out IntPtr ptrNteContext)
             { 
-                int nteInstanceint = 0;
-                IntPtr nteInstance = new IntPtr(nteInstanceint);
+                IntPtr nteInstance = IntPtr.Zero;
 
 
                 uint ret = IphlpAddIPAddress(inet_addr(address.ToString()), inet_addr(subnet.ToString()), index, out ptrNteContext, out nteInstance);
@@ -427,22 +425,22 @@ namespace Omron.Alranor.Modules.AutoIP
             }
 
             /// <summary>
-            /// The first call passes a null buffer only to learn the required size in num, and its
+            /// The first call passes a null buffer only to learn the required size, and its
             /// return value is discarded. Only the second call's return is checked, and any nonzero
             /// value throws.
             /// </summary>
             public static IP_INTERFACE_INFO GetInterfaceInfo()
             {
-                int num = 0;
+                int size = 0;
                 //数量取出
-                int num2 = PInvokes.GetInterfaceInfo(null, ref num);
-                byte[] buffer = new byte[num];
+                int result = PInvokes.GetInterfaceInfo(null, ref size);
+                byte[] buffer = new byte[size];
                 //interfaceInfo取出
-                num2 = PInvokes.GetInterfaceInfo(buffer, ref num);
-                if (num2 != 0)
+                result = PInvokes.GetInterfaceInfo(buffer, ref size);
+                if (result != 0)
                 {
-                    AutoIpLogger.AgentTrace.TraceInformation("Win32 Error GetInterfaceInfo : " + num2.ToString("X8"));
-                    throw new Win32Exception(num2, "GetInterfaceInfo returned an error.");
+                    AutoIpLogger.AgentTrace.TraceInformation("Win32 Error GetInterfaceInfo : " + result.ToString("X8"));
+                    throw new Win32Exception(result, "GetInterfaceInfo returned an error.");
                 }
 
                 IP_INTERFACE_INFO interfaceInfo = IP_INTERFACE_INFO.FromByteArray(buffer);

@@ -19,7 +19,7 @@ namespace Omron.Alranor.Modules.AutoIP
     public struct IPAdapterIndexMap
     {
         public int Index;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = IPConfigConst.MAX_ADAPTER_NAME)]
         public string Name;
     }
 

@@ -21,8 +21,8 @@ namespace Omron.Alranor.Modules.AutoIP
             error = Iphlpapi.GetAdaptersInfo(null, ref size);
             switch (error)
             {
-                case 0:
-                case 111:
+                case IPConfigConst.ERROR_SUCCESS:
+                case IPConfigConst.ERROR_BUFFER_OVERFLOW:
                     // Size comes from the first call; if the adapter list grows between the calls,
                     // the second call fails with a code other than 233 and throws.
                     byte[] bytes = new byte[size];
