@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using Omron.Alranor.Modules.ServiceFrameworks;
 using System.Collections.Generic;
 using PacketDotNet;
-using ARPPacket = PacketDotNet.ArpPacket;
 
 namespace Omron.Alranor.Modules.AutoIP
 {
@@ -49,11 +48,10 @@ namespace Omron.Alranor.Modules.AutoIP
         {
             do
             {
-                uint v1 = (uint)mRandom.Next(256, 65279);
-                uint address = NetworkAddress + v1;
+                uint hostPart = (uint)mRandom.Next(256, 65279);
+                uint address = NetworkAddress + hostPart;
                 this.mTryIPAddress = new IPAddress(htonl(address));
 
-                byte[] b = mTryIPAddress.GetAddressBytes();
                 AutoIpLogger.ArpTrace.TraceInformation(string.Format("Try IP {0}", mTryIPAddress));
             } while ((mTryIPAddress.GetAddressBytes()[3] == 0 || (mTryIPAddress.GetAddressBytes()[3] == 255 || RejectList.Contains(mTryIPAddress.ToString()))));
             AutoIpLogger.ArpTrace.TraceInformation("Challenge next IP " + mTryIPAddress.ToString());
@@ -116,7 +114,7 @@ namespace Omron.Alranor.Modules.AutoIP
                         InitialPacket();
 
                         packet.SendArp(mTryIPAddress);
-                        ARPPacket arp;
+                        ArpPacket arp;
                         // The last probe waits AnnounceWait for a reply; the earlier probes wait a
                         // random interval.
                         if (lp1 == ServiceInfo.Setting.ProbeNum - 1)
