@@ -39,10 +39,10 @@ namespace Omron.Alranor.Modules.Ppp
         private const String EventPrefix = "Global\\OCUsbSerial_Device";
 
         /// <summary>監視対象となるイベント名の有効。</summary>
-        private const String EventFix = "Enable";
+        private const String EnableSuffix = "Enable";
 
         /// <summary>監視対象となるイベント名の無効。</summary>
-        private const String EventSfix = "Disable";
+        private const String DisableSuffix = "Disable";
 
         private object locker = new object();
 
@@ -74,10 +74,10 @@ namespace Omron.Alranor.Modules.Ppp
                 PppLogger.DeviceNotifyTrace.Trace("DeviceChangeNotifier Starting.");
 
                 //イベントと、イベントを管理するオブジェクトを生成する。
-                notifyDevEnable = new EventWaitHandle(false, EventResetMode.ManualReset, EventPrefix + EventFix);
+                notifyDevEnable = new EventWaitHandle(false, EventResetMode.ManualReset, EventPrefix + EnableSuffix);
                 // Both are named in the Global namespace, so another process can signal them.
                 // Manual reset keeps an event set until the watch loop resets it.
-                notifyDevDisable = new EventWaitHandle(false, EventResetMode.ManualReset, EventPrefix + EventSfix);
+                notifyDevDisable = new EventWaitHandle(false, EventResetMode.ManualReset, EventPrefix + DisableSuffix);
 
                 //初期化
                 notifyDevEnable.Reset();
@@ -209,8 +209,8 @@ namespace Omron.Alranor.Modules.Ppp
             {
                 //イベント発生まで待機する。
                 //Enable と Disable のどちらもしくはいずれも待機状態になる。
-                // 0 : EventPrefix + EventFix 
-                // 1 : EventPrefix + EventSfix
+                // 0 : EventPrefix + EnableSuffix 
+                // 1 : EventPrefix + DisableSuffix
                 WaitHandle[] waits = new WaitHandle[]
                 {
                     notifyDevEnable, 

@@ -137,8 +137,8 @@ namespace Omron.Alranor.Modules.Ppp
         public const UInt32 RASEO_IpHeaderCompression = 0x00000008; // SG - used make from RASEO_IpPrioritizeRemote - in first rasentry version used
         public const UInt32 RASEO_RemoteDefaultGateway = 0x00000010; // SG - used make from RASEO_IpPrioritizeRemote - in first rasentry version used
         public const UInt32 RASEO_DisableLcpExtensions = 0x00000020; // SG
-        public const UInt32 RASEOerminalBeforeDial = 0x00000040; // RPBF - used
-        public const UInt32 RASEOerminalAfterDial = 0x00000080; // RPBF - used
+        public const UInt32 RASEO_TerminalBeforeDial = 0x00000040; // RPBF - used
+        public const UInt32 RASEO_TerminalAfterDial = 0x00000080; // RPBF - used
         public const UInt32 RASEO_ModemLights = 0x00000100;
         public const UInt32 RASEO_SwCompression = 0x00000200; // SG
         public const UInt32 RASEO_RequireEncryptedPw = 0x00000400; // SG
