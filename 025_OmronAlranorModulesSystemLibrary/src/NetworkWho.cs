@@ -488,7 +488,7 @@ namespace Omron.Alranor.Modules.SystemLibrary
             // address.
             DiscoveryAsyncResult async = new DiscoveryAsyncResult(null, state);
             // The timeout must stay boxed as long so that the unboxing cast in DoWork succeeds.
-            object[] args = new object[] { timeout, port, (object)async };
+            object[] args = new object[] { timeout, port, async };
 
             Thread thread = new Thread(DoWork);
             thread.Start(args);
@@ -661,15 +661,9 @@ namespace Omron.Alranor.Modules.SystemLibrary
             mHasBufferSignal = new ManualResetEvent(false);
             mHasEventSignal = new ManualResetEvent(false);
             mIsStoppedSignal = new ManualResetEvent(false);
-            List<WaitHandle> list = new List<WaitHandle>();
-            list.Add(mHasEventSignal);
-            list.Add(mIsStoppedSignal);
-            mSignals = list.ToArray();
+            mSignals = new WaitHandle[] { mHasEventSignal, mIsStoppedSignal };
 
-            List<WaitHandle> list2 = new List<WaitHandle>();
-            list2.Add(mHasBufferSignal);
-            list2.Add(mIsStoppedSignal);
-            mBufferSignals = list2.ToArray();
+            mBufferSignals = new WaitHandle[] { mHasBufferSignal, mIsStoppedSignal };
         }
         #endregion
         #region Fields
