@@ -163,7 +163,7 @@ namespace SystemLibMonitor
 
 
             // Gatewayのときのみ複数ありえるので、それ以外の場合は長さ1のリストを作る
-            List<INetworkBrowser> mBrowser = new List<INetworkBrowser>();
+            List<INetworkBrowser> browsers = new List<INetworkBrowser>();
 
             // Without an address this browser serves every non-gateway type; for "Gateway.EIP" it
             // is used only to list the "Usb." network groups.
@@ -230,8 +230,8 @@ namespace SystemLibMonitor
                         {
                             // The gateway device's address string is parsed as an IP address; a
                             // parse failure is logged and no browser is added for that group.
-                            mBrowser.Add(new NetworkBrowser(System.Net.IPAddress.Parse(usbNode.Address)));
-                            // The browse loop pairs mBrowser and parents by index, so each gateway
+                            browsers.Add(new NetworkBrowser(System.Net.IPAddress.Parse(usbNode.Address)));
+                            // The browse loop pairs browsers and parents by index, so each gateway
                             // node is appended in the same order as its browser.
                             parents.Add(tempnode);
                         }
@@ -249,7 +249,7 @@ namespace SystemLibMonitor
 
                 // No usable gateway: shows a "not found" node, releases the click handler's lock
                 // and returns before browsing.
-                if ( mBrowser.Count == 0 )
+                if ( browsers.Count == 0 )
                 {
                     TreeNode type_node = computer.Nodes.Add(mNetTypeDisplayName);
                     type_node.SelectedImageKey = "Type";
@@ -268,7 +268,7 @@ namespace SystemLibMonitor
             else
             {
                 // Gateway以外の場合は、上で作成したBrowserを使用する
-                mBrowser.Add(browser);
+                browsers.Add(browser);
 
                 TreeNode type_node = computer.Nodes.Add(mNetTypeDisplayName);
                 type_node.SelectedImageKey = "Type";
@@ -280,12 +280,12 @@ namespace SystemLibMonitor
             Application.DoEvents();
 
             // browse
-            for ( int ii = 0 ; ii < mBrowser.Count ; ii++ )
+            for ( int ii = 0 ; ii < browsers.Count ; ii++ )
             {
                 // Browse logs its own exceptions, so a failure on one gateway does not stop the
                 // rest. In asynchronous mode it returns once discoveries are started, so the
                 // unlock below releases only the click handler's count.
-                Browse(mBrowser.ElementAt(ii), type, timeout, parents.ElementAt(ii), isAllCheckBox.Checked);
+                Browse(browsers.ElementAt(ii), type, timeout, parents.ElementAt(ii), isAllCheckBox.Checked);
             }
             UnlockUserInterface();
         }
