@@ -128,20 +128,15 @@ namespace Power_Supply_Monitoring_Tool.Model.Graphic
             //ここで規定数の初期化
             while (_averageWork_.Count < 18)
             {
-                bool bin = false;
-                _isCommuError_.Add(bin);
+                _isCommuError_.Add(false);
 
-                double dou = 0.0;
-                _derationgLoadFactor_.Add(dou);
+                _derationgLoadFactor_.Add(0.0);
 
-                double[] work = new double[60];
-                _averageWork_.Add(work);
+                _averageWork_.Add(new double[60]);
 
-                dou = 0.0;
-                _current_.Add(dou);
+                _current_.Add(0.0);
 
-                work = new double[11];
-                _tempWork_.Add(work);
+                _tempWork_.Add(new double[11]);
             }
             SetConstData();
         }
