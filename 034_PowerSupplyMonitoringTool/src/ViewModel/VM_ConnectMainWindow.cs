@@ -127,27 +127,13 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
             ExitButtonExecute = CreateCommand((v) => { ExitButtonClickEvent((Window)v); });
 
             // Every panel reports its new state here. This keeps _actionstat_ as the single state
-            // that Back and Next step from.
-            VM_ConnectInfoWindow.ConnectInfoWinChgStatEvent += action =>
-            {
-                PreDisplayActionControl(action);
-            };
-            VM_ConnectSupplyWindow.ConnectWinChgStatEvent += action =>
-            {
-                PreDisplayActionControl(action);
-            };
-            VM_DownloadInfoWindow.DownloadInfoWinChgStatEvent += action =>
-            {
-                PreDisplayActionControl(action);
-            };
-            VM_DownloadSupplyWindow.DownloadWinChgStatEvent += action =>
-            {
-                PreDisplayActionControl(action);
-            };
-            VM_SettingCompleteWindow.CompleteWinChgStatEvent += action =>
-            {
-                PreDisplayActionControl(action);
-            };
+            // that Back and Next step from. Window_Closed unsubscribes, so a closed wizard no
+            // longer follows the panels of the next one.
+            VM_ConnectInfoWindow.ConnectInfoWinChgStatEvent += PreDisplayActionControl;
+            VM_ConnectSupplyWindow.ConnectWinChgStatEvent += PreDisplayActionControl;
+            VM_DownloadInfoWindow.DownloadInfoWinChgStatEvent += PreDisplayActionControl;
+            VM_DownloadSupplyWindow.DownloadWinChgStatEvent += PreDisplayActionControl;
+            VM_SettingCompleteWindow.CompleteWinChgStatEvent += PreDisplayActionControl;
 
             _actionstat_ = actionStatus.connectInfoInitial;
 
@@ -539,6 +525,11 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
             CompleteWinInitEvent = null;
             ExecuteConnectEvent = null;
             ExecuteDownloadEvent = null;
+            VM_ConnectInfoWindow.ConnectInfoWinChgStatEvent -= PreDisplayActionControl;
+            VM_ConnectSupplyWindow.ConnectWinChgStatEvent -= PreDisplayActionControl;
+            VM_DownloadInfoWindow.DownloadInfoWinChgStatEvent -= PreDisplayActionControl;
+            VM_DownloadSupplyWindow.DownloadWinChgStatEvent -= PreDisplayActionControl;
+            VM_SettingCompleteWindow.CompleteWinChgStatEvent -= PreDisplayActionControl;
             _closeNotified_ = true;
             if (ConnectMainCloseEvent != null)
             {
