@@ -28,11 +28,6 @@ namespace Omron.Alranor.Modules.Messaging
 		/// </summary>
 		private static object mSync = new object();
 
-		/// <summary>
-		/// Default port number of HTTP
-		/// </summary>
-		const ushort cHttpDefault = 80;
-
         /// <summary>
         /// License information
         /// </summary>

@@ -33,11 +33,6 @@ namespace Omron.Alranor.Modules.SystemLibrary
             info.AdapterDescription,
             info.AdapterId)
         {
-            // info is already checked for null by CheckInfo before the base constructor reads its
-            // members.
-            if (info == null)
-                throw new ArgumentNullException("info");
-
             SysLibTrace.Trace(string.Format("DirectEthernetNetwork({0})", info));
             this.mAgentInfo = info;
         }
