@@ -349,6 +349,7 @@ namespace Omron.Alranor.Modules.Serial
                 // A new wait object is made for each call, and the callback signals whichever
                 // object is current.
                 async = new SerialAsyncResult(null, null);
+                asyncException = null;
 
                 proxy = GetChannel();
 
@@ -362,8 +363,13 @@ namespace Omron.Alranor.Modules.Serial
                     // OnCompleted, including when EndOpen throws.
                     async.AsyncWaitHandle.WaitOne();
 
-                    // If EndOpen threw, Response keeps its default value, and this check relies on
-                    // that default.
+                    // If EndOpen threw, that exception is thrown here, so a service fault is
+                    // reported as below.
+                    if (asyncException != null)
+                    {
+                        throw asyncException;
+                    }
+
                     if (async.Response.Error != null)
                     {
                         throw new SerialException(async.Response.Error);
@@ -414,6 +420,7 @@ namespace Omron.Alranor.Modules.Serial
             catch (Exception exception)
             {
                 Trace.WriteLine("[SerialClient] OnOpen() Exception = " + exception.Message);
+                asyncException = exception;
             }
             finally
             {
@@ -432,6 +439,7 @@ namespace Omron.Alranor.Modules.Serial
                 Trace.WriteLine("[SerialClient] Close() called.");
 
                 async = new SerialAsyncResult(null, null);
+                asyncException = null;
 
                 proxy = GetChannel();
 
@@ -440,6 +448,11 @@ namespace Omron.Alranor.Modules.Serial
                     proxy.BeginClose(agentName, guid, new AsyncCallback(OnClose), null);
 
                     async.AsyncWaitHandle.WaitOne();
+
+                    if (asyncException != null)
+                    {
+                        throw asyncException;
+                    }
 
                     if (async.Response.Error != null)
                     {
@@ -452,10 +465,14 @@ namespace Omron.Alranor.Modules.Serial
 
                     throw new SerialException(exception.Detail);
                 }
+                catch (SerialException)
+                {
+                    throw;
+                }
                 catch (Exception)
                 {
-                    // Exceptions other than service faults are swallowed here, unlike in Open and
-                    // Request.
+                    // Exceptions other than service faults and errors are swallowed here, unlike
+                    // in Open and Request.
                     async.OnCompleted();
                 }
                 finally
@@ -485,6 +502,7 @@ namespace Omron.Alranor.Modules.Serial
             catch (Exception exception)
             {
                 Trace.WriteLine("[SerialClient] OnClose() Exception = " + exception.Message);
+                asyncException = exception;
             }
             finally
             {
@@ -517,6 +535,7 @@ namespace Omron.Alranor.Modules.Serial
                 }
 
                 async = new SerialAsyncResult(null, null);
+                asyncException = null;
 
                 proxy = GetChannel();
 
@@ -527,6 +546,11 @@ namespace Omron.Alranor.Modules.Serial
                     proxy.BeginRequest(agentName, guid, data, DateTime.Now.AddMilliseconds(timeout), new AsyncCallback(OnRequest), null);
 
                     async.AsyncWaitHandle.WaitOne();
+
+                    if (asyncException != null)
+                    {
+                        throw asyncException;
+                    }
 
                     if (async.Response.Error != null)
                     {
@@ -583,6 +607,7 @@ namespace Omron.Alranor.Modules.Serial
             catch (Exception exception)
             {
                 Trace.WriteLine("[SerialClient] OnRequest() Exception = " + exception.Message);
+                asyncException = exception;
             }
             finally
             {
@@ -633,6 +658,9 @@ namespace Omron.Alranor.Modules.Serial
 
         /// <summary>Asynchronous communication.</summary>
         private SerialAsyncResult async;
+
+        /// <summary>The exception the End call of the current operation threw, or null.</summary>
+        private Exception asyncException;
 
         /// <summary>WCF channel factory.</summary>
         private ChannelFactory<ISerialWcfHost> factory;
