@@ -169,8 +169,9 @@ namespace Omron.Alranor.Modules.Serial
             {
                 Logger.ConnectionTrace.Trace( "[SerialConnectionBase] Close() Start." );
                 thread = false;
-                asyncs.Notify.Set();
+                // Set after Clear, which resets Notify, so a worker about to wait still wakes.
                 asyncs.Clear( new ErrorInformation( Facility.Agent, (uint)AgentError.PortClosed , "The port is closed.") );
+                asyncs.Notify.Set();
                 if( threadRead != null )
                 {
                     threadRead.Join();
