@@ -1,5 +1,6 @@
 using System.Net.Sockets;
 using Power_Supply_Monitoring_Tool.Model;
+using Power_Supply_Monitoring_Tool.Model.Communication;
 using Xunit;
 
 namespace Psmt.Tests
@@ -98,6 +99,18 @@ namespace Psmt.Tests
             CommunicationService.W_defaultGW = "";
             CommunicationService.W_ipAddress = CommunicationService.W_ipAddress2;
             Assert.False(CommunicationService.Download(false));
+        }
+
+        [Fact]
+        public void AnAutomaticConnectionExchangeWhoseReceivePortIsTakenFails()
+        {
+            // Mono's UdpClient lets the port be shared: this socket holds it alone.
+            using (var taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                taken.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                taken.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 49201));
+                Assert.False(Sockets.SendReceiveUdp(new SendRecvCommand { senddata = new byte[] { 0 } }));
+            }
         }
     }
 }

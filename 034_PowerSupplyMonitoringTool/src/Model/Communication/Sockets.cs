@@ -119,12 +119,12 @@ namespace Power_Supply_Monitoring_Tool.Model.Communication
             epReceive = new IPEndPoint(IPAddress.Any, udpReceivePortNo);
             EndPoint ts = epReceive;
 
-            udpClient.Bind(epReceive);
-            udpClient.ReceiveTimeout = socketTimeout;
-            udpClient.EnableBroadcast = true;
-
             try
             {
+                udpClient.Bind(epReceive);
+                udpClient.ReceiveTimeout = socketTimeout;
+                udpClient.EnableBroadcast = true;
+
                 udpClient.BeginReceiveFrom(buffer, 0, buffer.Length, SocketFlags.None,
                                                 ref ts, new AsyncCallback(ReceiveUdpCallBack), udpClient);
                 udpClient.SendTo(_sendrecv.senddata, ep);
@@ -195,15 +195,15 @@ namespace Power_Supply_Monitoring_Tool.Model.Communication
 
             try
             {
-                // Set before EndReceiveFrom, so the polling loop can see true while retBuffer
-                // still holds the previous reply.
-                isRcv = true;
                 rcvclient = (Socket)ar.AsyncState;
                 EndPoint epSender = new IPEndPoint(IPAddress.Any, udpReceivePortNo);
                 int udpCallBackLength = 0;
                 udpCallBackLength = rcvclient.EndReceiveFrom(ar, ref epSender);
                 retBuffer = new byte[udpCallBackLength];
                 Array.Copy(buffer, retBuffer, udpCallBackLength);
+                // Set once retBuffer holds this reply, so the polling loop never reads the
+                // previous one.
+                isRcv = true;
             }
             catch (System.Net.Sockets.SocketException)
             {
