@@ -770,9 +770,8 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
         }
 
         /// <summary>
-        /// Order matters. Setting SelectedItem already calls DeratingInfoUpdate, which can call
-        /// SetResult using the current displayRatio. UpdateGraphView then recomputes the graph
-        /// size.
+        /// Order matters. UpdateGraphView recomputes the graph size for the current displayRatio
+        /// before setting SelectedItem calls DeratingInfoUpdate, which can call SetResult.
         /// </summary>
         public void InitDeratingWindow()
         {
@@ -791,9 +790,9 @@ namespace Power_Supply_Monitoring_Tool.ViewModel
                 };
                 InputVoltageList.Add(item);
             }
-            SelectedItem = inputVoltageInfo.selectedIndex;
-
             UpdateGraphView();
+
+            SelectedItem = inputVoltageInfo.selectedIndex;
         }
 
         /// <summary>
